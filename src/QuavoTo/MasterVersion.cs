@@ -1,0 +1,6 @@
+namespace QuavoTo
+{
+    public class MasterVersion
+    {
+    }
+}

@@ -1,0 +1,16 @@
+using UnityEngine;
+
+namespace QuavoTo {
+    public class ShopPointItem : MonoBehaviour {
+        //----------------
+        // life cycle
+        //----------------
+        void Start () {
+            
+        }
+        
+        void Update () {
+            
+        }
+    }
+}

@@ -1,0 +1,79 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace QuavoTo {
+    public class UserAssetStatusItem : GNUIComponent {
+
+        //----------------
+        // UI fields
+        //----------------
+        [SerializeField]
+        Text m_Point;
+        [SerializeField]
+        Text m_Ticket;
+        [SerializeField]
+        Text m_Ruby;
+
+        int m_pointNum;
+        int m_ticketNum;
+        int m_rubyNum;
+
+        //----------------
+        // instance methods
+        //----------------
+        public void OnClick(){
+        }
+
+        void Update () {
+            if(SingletonMonoBehaviour<UserDataManager>.Instance.UserStatus == null){
+                return;
+            }
+            if(m_pointNum!=SingletonMonoBehaviour<UserDataManager>.Instance.UserStatus.Point){
+                m_pointNum=SingletonMonoBehaviour<UserDataManager>.Instance.UserStatus.Point;
+                SetPoint(m_pointNum);
+            }
+
+            if(m_ticketNum!=SingletonMonoBehaviour<UserDataManager>.Instance.UserStatus.TicketNum){
+                m_ticketNum=SingletonMonoBehaviour<UserDataManager>.Instance.UserStatus.TicketNum;
+                SetTicket(m_ticketNum);
+            }
+            if(m_rubyNum!=SingletonMonoBehaviour<UserDataManager>.Instance.UserStatus.Ruby){
+                m_rubyNum=SingletonMonoBehaviour<UserDataManager>.Instance.UserStatus.Ruby;
+                SetRuby(m_rubyNum);
+            }
+        }
+
+        void Start () {
+            m_pointNum=-1;
+            m_ticketNum=-1;
+            m_rubyNum=-1;
+            m_Point.text = string.Empty;
+            m_Ticket.text = string.Empty;
+            m_Ruby.text = string.Empty;
+        }
+
+        public override void Init(){
+            base.Init();
+
+        }
+
+        //----------------
+        // private methods
+        //----------------
+        /// <summary>
+        /// Sets the point.
+        /// </summary>
+        /// <param name="point">Point.</param>
+        void SetPoint(int point){
+            m_Point.text = point + "pt";
+        }
+
+        void SetTicket(int ticket){
+            m_Ticket.text = "x " + ticket;
+        }
+
+        void SetRuby(int ruby){
+            m_Ruby.text = "x " + ruby;
+        }
+    }
+}

@@ -1,0 +1,11 @@
+namespace QuavoTo
+{
+	public class UserLocalProductData
+	{
+		public UserLocalProductData()
+		{
+		}
+
+		public int Num { get; set; }
+	}
+}

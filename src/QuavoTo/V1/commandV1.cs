@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace QuavoTo.V1
+{
+    // コマンドクラス
+    public class CommandV1 : Command
+    {
+    }
+}

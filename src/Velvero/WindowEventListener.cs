@@ -1,0 +1,8 @@
+namespace Velvero
+{
+	/// <summary>
+	/// Window resize event delegate
+	/// </summary>
+	public delegate void OnWindowResize();
+
+}
