@@ -26,7 +26,7 @@ namespace GameServer
 	 *   client sent one); DRAMA = DramaMaster map with episode_list and manifest_list (latest serial);
 	 *   MANIFEST = {url, hash, version, key, serial, drama_id}.
 	 * code   params (IApiManager order)                 -> reply codes
-	 * 010001 login: -                                  -> 010001 {bonus:{ticket,ruby}, drama_list:[{title, dmd:DRAMA}]
+	 * 010001 login: -                                  -> 010001 {bonus:{ticket,ruby} (first login of a UTC day), drama_list:[{title, dmd:DRAMA}]
 	 *        (non-empty only while the user has no save)}, 050001 STATUS, 020004 {drama_group, dmd_list:[DRAMA]},
 	 *        010004 {dramas:[{image,package_name,url,at,weight}]}, 070001, 080001, 080002
 	 * 010003 store url: -                              -> 010003 str
@@ -36,17 +36,17 @@ namespace GameServer
 	 * 020007 archived manifest: drama_id, serial       -> 020007 [MANIFEST]
 	 * 050001 status / 050011 ticket refill: -          -> 050001
 	 * 050004 save: SAVE|nil, DSAVE|nil                 -> 050005, 050014 (SAVE kept only for the server's chapter)
-	 * 050005 episode start: drama, episode, chapter, slot -> 050005, 050014 (new save: chapter 1)
-	 * 050006 reset: SAVE                               -> 050005 (chapter 1), 050014
+	 * 050005 episode start: drama, episode, chapter, slot -> 050005, 050014 (the server's save; new: chapter 1)
+	 * 050006 reset: SAVE                               -> 050005 (chapter 1; command_id 0 if SAVE was at chapter 1), 050014
 	 * 050007 language select: language_id              -> 050001
 	 * 050008 story open: drama, episode, chapter, slot -> 050005, 050014, 050001; chapter = saved + 1 after its end;
 	 *        1 ticket, plus the 040002 ruby cost while not released (403 if that cost is 0)
 	 * 050009 story restart: drama, episode, chapter, slot -> 050005 (command_id 0), 050014, 050001; 1 ticket if chapter > 1
 	 * 050010 timestamp: type                           -> 050010 now (unix s)
 	 * 050012 email: email                              -> 050001 (400 without '@')
-	 * 050016 debug chapter jump: drama, episode, chapter, slot -> 050005, 050014 (free)
+	 * 050016 debug chapter jump: drama, episode, chapter, slot -> 050005 (command_id 0 if same chapter), 050014; free
 	 * 050017 story end: SAVE                           -> 050017 {bonus:{ticket,ruby}}, 040002 {available, ruby, day,
-	 *        next_ts} of the next chapter, 050001, 050005, 050014
+	 *        next_ts} of the next chapter, 050001, 050005, 050014; a chapter's first end earns chapter_bonus (point, ruby)
 	 * 060001 shop: -                                   -> 060001 [[id, group, title, desc, sku, price(, num, bonus, deal)]], 060002 [exchange map]
 	 * 060003 dummy purchase: shop product [..]; 060005/060006 purchase: sku, transaction_id -> 403 always
 	 * 060004 exchange: exchange product {asset_id..}   -> 050001 (groups: 2 ruby, 3 ticket, 4 point)

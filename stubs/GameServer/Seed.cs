@@ -26,13 +26,14 @@ namespace GameServer
 
 		public static Seed Load(string dir, string masterKey)
 		{
-			var seed = JsonSerializer.Deserialize<Seed>(File.ReadAllText(Path.Combine(dir, "game.json")), new JsonSerializerOptions { IncludeFields = true });
+			var options = new JsonSerializerOptions { IncludeFields = true, ReadCommentHandling = JsonCommentHandling.Skip };
+			var seed = JsonSerializer.Deserialize<Seed>(File.ReadAllText(Path.Combine(dir, "game.json")), options);
 			seed.Blank = File.ReadAllBytes(Path.Combine(dir, "blank.png"));
 			foreach (var l in seed.languages)
 			{
 				var bytes = File.ReadAllBytes(Path.Combine(dir, "i18n", l.iso + ".json"));
 				l.Version = Md5(bytes).Substring(0, 8);
-				l.Texts = JsonSerializer.Deserialize<Dictionary<string, string>>(bytes);
+				l.Texts = JsonSerializer.Deserialize<Dictionary<string, string>>(bytes, options);
 			}
 			foreach (var d in seed.dramas)
 				seed.Build(d, Path.Combine(dir, d.dir), masterKey);

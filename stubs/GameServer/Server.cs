@@ -82,7 +82,7 @@ namespace GameServer
 				var files = "http://" + rq.UserHostName + "/files/";
 				if (path.StartsWith("/files/"))
 				{
-					body = File(Uri.UnescapeDataString(path.Substring(7)), Form(rq, input.ToArray()));
+					body = FileBytes(Uri.UnescapeDataString(path.Substring(7)), Form(rq, input.ToArray()));
 					type = "application/octet-stream";
 				}
 				else if (rq.HttpMethod != "POST")
@@ -123,7 +123,7 @@ namespace GameServer
 			}
 		}
 
-		byte[] File(string path, Dictionary<string, string> form)
+		byte[] FileBytes(string path, Dictionary<string, string> form)
 		{
 			var p = path.Split('/');
 			if (p[0] == "icon" || p[0] == "ads")
