@@ -1,0 +1,8 @@
+// Stands in for UnityEngine.SerializeField: a non-public field that views set and Instantiate copies.
+using System;
+
+namespace UnityEngine
+{
+	[AttributeUsage(AttributeTargets.Field, Inherited = true)]
+	public sealed class SerializeFieldAttribute : Attribute { }
+}

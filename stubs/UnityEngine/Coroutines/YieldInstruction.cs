@@ -1,0 +1,5 @@
+// Stands in for UnityEngine.YieldInstruction: base of what a coroutine may wait on.
+namespace UnityEngine
+{
+	public class YieldInstruction { }
+}

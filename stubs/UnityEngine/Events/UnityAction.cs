@@ -1,0 +1,5 @@
+// Stands in for UnityEngine.Events.UnityAction.
+namespace UnityEngine.Events
+{
+	public delegate void UnityAction();
+}

@@ -1,0 +1,22 @@
+// Stands in for UnityEngine.Events.UnityEvent<T0>: view-wired listeners first, then those added in code.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine.Events
+{
+	[Serializable]
+	public class UnityEvent<T0> : UnityEventBase
+	{
+		readonly List<UnityAction<T0>> m_Calls = new List<UnityAction<T0>>();
+
+		public void AddListener(UnityAction<T0> call) { m_Calls.Add(call); }
+		public void RemoveListener(UnityAction<T0> call) { m_Calls.Remove(call); }
+		public void RemoveAllListeners() { m_Calls.Clear(); }
+
+		public void Invoke(T0 arg0)
+		{
+			InvokePersistent(arg0, true);
+			foreach (var call in m_Calls.ToArray()) call(arg0);
+		}
+	}
+}

@@ -1,0 +1,9 @@
+// Stands in for UnityEngine.Resolution.
+namespace UnityEngine
+{
+	public struct Resolution
+	{
+		public int width { get; set; }
+		public int height { get; set; }
+	}
+}

@@ -1,0 +1,5 @@
+// Stands in for UnityEngine.ScreenOrientation.
+namespace UnityEngine
+{
+	public enum ScreenOrientation { Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, LandscapeRight = 4, AutoRotation = 5 }
+}
