@@ -18,7 +18,18 @@ namespace UnityEngine
 			text = text.Trim();
 			JsonElement e;
 			try { using (var doc = JsonDocument.Parse(text)) e = doc.RootElement.Clone(); }
-			catch (JsonException) { return FromText(text, type, resolve); }
+			catch (JsonException)
+			{
+				if (!text.StartsWith("[") || !text.EndsWith("]")) return FromText(text, type, resolve);
+				var items = text.Substring(1, text.Length - 2).Split(',').Select(x => x.Trim()).Where(x => x.Length > 0).ToList();
+				var elem = type.IsArray ? type.GetElementType() : type.GetGenericArguments()[0];
+				var list = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(elem));
+				foreach (var item in items) list.Add(Read(item, elem, resolve));
+				if (!type.IsArray) return list;
+				var arr = Array.CreateInstance(elem, list.Count);
+				list.CopyTo(arr, 0);
+				return arr;
+			}
 			return Convert(e, type, resolve);
 		}
 
