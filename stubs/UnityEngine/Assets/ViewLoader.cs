@@ -75,7 +75,7 @@ namespace UnityEngine
 				{
 					var template = Resources.Load(tok.Substring(1), typeof(GameObject)) as GameObject;
 					if (template == null) error("no view " + tok.Substring(1));
-					else go = Cloner.CloneTree(template, new Dictionary<Object, Object>());
+					else go = Cloner.CloneTree(template, new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance));
 				}
 				if (go == null) go = new GameObject(name);
 				go.name = name;

@@ -13,7 +13,7 @@ namespace UnityEngine
 		internal static Object Instantiate(Object original, Transform parent, bool worldPositionStays, bool place = false, Vector3 position = default(Vector3), Quaternion rotation = default(Quaternion))
 		{
 			if (!original) throw new ArgumentException("The Object you want to instantiate is null.");
-			var map = new Dictionary<Object, Object>();
+			var map = new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance);
 			var srcGo = original as GameObject ?? (original as Component)?.gameObject;
 			if (srcGo == null)
 			{

@@ -58,15 +58,18 @@ namespace UnityEngine
 			Input.EndFrame();
 		}
 
+		// Waits for work in flight (up to 10 s); once that cap was hit, frames only keep pace with real time
+		// until the work ends, so simulated time does not outrun the network.
 		static void WaitForWork()
 		{
 			lock (gate)
 			{
-				if (inFlight <= 0 || posted.Count > 0 || workEvents == waitedOutAt) return;
+				if (inFlight <= 0 || posted.Count > 0) return;
+				int cap = workEvents == waitedOutAt ? (int)(FrameTime * 1000) : (int)(MaxWorkWaitSeconds * 1000);
 				var clock = Stopwatch.StartNew();
 				while (inFlight > 0 && posted.Count == 0)
 				{
-					int left = (int)(MaxWorkWaitSeconds * 1000) - (int)clock.ElapsedMilliseconds;
+					int left = cap - (int)clock.ElapsedMilliseconds;
 					if (left <= 0) { waitedOutAt = workEvents; return; }
 					Monitor.Wait(gate, left);
 				}

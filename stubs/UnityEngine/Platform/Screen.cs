@@ -1,4 +1,5 @@
-// Stands in for UnityEngine.Screen: size from UNITY_SCREEN (WIDTHxHEIGHT, default 1080x1920), turned by orientation.
+// Stands in for UnityEngine.Screen: size from UNITY_SCREEN (WIDTHxHEIGHT, default 1080x1920), turned when the
+// game fixes the orientation; SetResolution overrides it.
 using System;
 
 namespace UnityEngine
@@ -6,14 +7,14 @@ namespace UnityEngine
 	public static partial class Screen
 	{
 		static int setWidth, setHeight;
-		static ScreenOrientation m_orientation = ScreenOrientation.Portrait;
+		static ScreenOrientation m_orientation = ScreenOrientation.AutoRotation;
 
 		static void Size(out int w, out int h, bool display = false)
 		{
 			w = 1080; h = 1920;
 			var parts = (Environment.GetEnvironmentVariable("UNITY_SCREEN") ?? "").Split('x', 'X');
 			if (parts.Length == 2 && int.TryParse(parts[0], out var pw) && int.TryParse(parts[1], out var ph)) { w = pw; h = ph; }
-			if (setWidth > 0 && !display) { w = setWidth; h = setHeight; }
+			if (setWidth > 0 && !display) { w = setWidth; h = setHeight; return; }
 			bool landscape = m_orientation == ScreenOrientation.LandscapeLeft || m_orientation == ScreenOrientation.LandscapeRight;
 			bool portrait = m_orientation == ScreenOrientation.Portrait || m_orientation == ScreenOrientation.PortraitUpsideDown;
 			if ((landscape && w < h) || (portrait && w > h)) { var t = w; w = h; h = t; }
@@ -32,7 +33,11 @@ namespace UnityEngine
 			}
 		}
 
-		public static ScreenOrientation orientation { get { return m_orientation; } set { m_orientation = value; } }
+		public static ScreenOrientation orientation
+		{
+			get { return m_orientation != ScreenOrientation.AutoRotation ? m_orientation : width < height ? ScreenOrientation.Portrait : ScreenOrientation.LandscapeLeft; }
+			set { m_orientation = value; }
+		}
 		public static bool autorotateToPortrait { get; set; } = true;
 		public static bool autorotateToPortraitUpsideDown { get; set; } = true;
 		public static bool autorotateToLandscapeLeft { get; set; } = true;
@@ -43,14 +48,12 @@ namespace UnityEngine
 		{
 			setWidth = width;
 			setHeight = height;
-			if (m_orientation != ScreenOrientation.AutoRotation)
-				m_orientation = width > height ? ScreenOrientation.LandscapeLeft : ScreenOrientation.Portrait;
 		}
 
 		internal static void Reset()
 		{
 			setWidth = setHeight = 0;
-			m_orientation = ScreenOrientation.Portrait;
+			m_orientation = ScreenOrientation.AutoRotation;
 			autorotateToPortrait = autorotateToPortraitUpsideDown = autorotateToLandscapeLeft = autorotateToLandscapeRight = true;
 			sleepTimeout = -2;
 		}
