@@ -82,7 +82,9 @@ namespace UnityEngine
 			foreach (var p in e.EnumerateObject())
 			{
 				var f = fields.FirstOrDefault(x => x.Name == p.Name) ?? fields.FirstOrDefault(x => string.Equals(x.Name, p.Name, StringComparison.OrdinalIgnoreCase));
+				var prop = f == null ? o.GetType().GetProperty(p.Name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.IgnoreCase) : null;
 				if (f != null) f.SetValue(o, Convert(p.Value, f.FieldType, resolve));
+				else if (prop != null && prop.CanWrite) prop.SetValue(o, Convert(p.Value, prop.PropertyType, resolve));
 				else if (p.Name != "$type") Debug.LogWarning(o.GetType().Name + " has no serialized field " + p.Name);
 			}
 		}

@@ -20,7 +20,10 @@ namespace UnityEngine
 		static readonly Queue<Action> posted = new Queue<Action>();
 		static int inFlight, workEvents, waitedOutAt = -1;
 
-		public static TextWriter Output { get; set; } = Console.Out;
+		static TextWriter output;
+
+		// Where device stand-ins report (URLs opened, clipboard, ...); Console.Out unless set.
+		public static TextWriter Output { get { return output ?? Console.Out; } set { output = value; } }
 
 		public static void BeginWork() { lock (gate) { inFlight++; workEvents++; } }
 		public static void EndWork() { lock (gate) { inFlight--; workEvents++; Monitor.PulseAll(gate); } }
