@@ -4,5 +4,5 @@ using System;
 namespace UnityEngine
 {
 	[AttributeUsage(AttributeTargets.Field, Inherited = true)]
-	public sealed class SerializeFieldAttribute : Attribute { }
+	public sealed class SerializeField : Attribute { }
 }
