@@ -1,0 +1,19 @@
+// Stands in for UnityEngine.Purchasing.ConfigurationBuilder (in-app purchasing): the products to offer.
+using System.Collections.Generic;
+
+namespace UnityEngine.Purchasing
+{
+	public class ConfigurationBuilder
+	{
+		internal readonly List<ProductDefinition> products = new List<ProductDefinition>();
+
+		public static ConfigurationBuilder Instance(StandardPurchasingModule module) { return new ConfigurationBuilder(); }
+
+		public ConfigurationBuilder AddProduct(string id, ProductType type)
+		{
+			products.RemoveAll(p => p.id == id);
+			products.Add(new ProductDefinition(id, type));
+			return this;
+		}
+	}
+}

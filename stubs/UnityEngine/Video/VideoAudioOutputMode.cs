@@ -1,0 +1,5 @@
+// Stands in for UnityEngine.Video.VideoAudioOutputMode.
+namespace UnityEngine.Video
+{
+	public enum VideoAudioOutputMode { None, AudioSource, Direct }
+}

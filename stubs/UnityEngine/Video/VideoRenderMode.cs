@@ -1,0 +1,5 @@
+// Stands in for UnityEngine.Video.VideoRenderMode.
+namespace UnityEngine.Video
+{
+	public enum VideoRenderMode { CameraFarPlane, CameraNearPlane, RenderTexture }
+}
