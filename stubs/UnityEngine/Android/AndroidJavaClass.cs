@@ -6,7 +6,7 @@ namespace UnityEngine
 		public AndroidJavaClass(string className) : base(className) { }
 
 		public void CallStatic(string methodName, params object[] args) { Report(methodName, args); }
-		public T CallStatic<T>(string methodName, params object[] args) { Report(methodName, args); return Default<T>(); }
-		public T GetStatic<T>(string fieldName) { return Default<T>(); }
+		public T CallStatic<T>(string methodName, params object[] args) { Report(methodName, args); return Default<T>(className + "." + methodName); }
+		public T GetStatic<T>(string fieldName) { return Default<T>(className + "." + fieldName); }
 	}
 }

@@ -7,7 +7,7 @@ using System.Threading.Tasks;
 
 namespace UnityEngine.Networking
 {
-	public partial class UnityWebRequest : IDisposable
+	public class UnityWebRequest : IDisposable
 	{
 		public enum Result { InProgress, Success, ConnectionError, ProtocolError, DataProcessingError }
 
@@ -50,7 +50,11 @@ namespace UnityEngine.Networking
 			};
 		}
 
-		public void SetRequestHeader(string name, string value) { headers.Add(new KeyValuePair<string, string>(name, value)); }
+		public void SetRequestHeader(string name, string value)
+		{
+			headers.RemoveAll(h => string.Equals(h.Key, name, StringComparison.OrdinalIgnoreCase));
+			headers.Add(new KeyValuePair<string, string>(name, value));
+		}
 
 		public UnityWebRequestAsyncOperation SendWebRequest()
 		{

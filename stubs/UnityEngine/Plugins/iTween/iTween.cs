@@ -1,5 +1,5 @@
-// Stands in for the iTween tweening plug-in: each tween is an iTween component on its target, run over simulated time
-// (linear). "onupdate"/"oncomplete" given as a method name go by message to "...target" (or the tweened object); given as a delegate are invoked.
+// Stands in for the iTween tweening plug-in: tweens run (linear) over simulated time, each by an iTween component on its target.
+// "onupdate"/"oncomplete" given as a method name go by message to "...target" (or the tweened object); given as a delegate are invoked.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -86,7 +86,7 @@ public class iTween : MonoBehaviour
 	public static void StopByName(string name)
 	{
 		foreach (var tw in live.ToArray())
-			if (tw.tweenName == name) tw.Stop();
+			if (tw && tw.tweenName == name) tw.Stop();
 	}
 
 	static Vector3 Lerp(Vector3 from, Vector3 to, float t) { return t >= 1f ? to : from + (to - from) * t; }
