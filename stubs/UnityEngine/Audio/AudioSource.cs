@@ -6,11 +6,11 @@ namespace UnityEngine
 		bool playing;
 		float offset, startedAt;
 
-		public AudioClip clip { get; set; }
-		public float volume { get; set; } = 1f;
-		public bool loop { get; set; }
-		public bool mute { get; set; }
-		public bool playOnAwake { get; set; } = true;
+		[field: SerializeField] public AudioClip clip { get; set; }
+		[field: SerializeField] public float volume { get; set; } = 1f;
+		[field: SerializeField] public bool loop { get; set; }
+		[field: SerializeField] public bool mute { get; set; }
+		[field: SerializeField] public bool playOnAwake { get; set; } = true;
 
 		// A clip of unknown length (0) plays until stopped.
 		public bool isPlaying

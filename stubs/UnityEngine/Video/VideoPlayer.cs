@@ -11,15 +11,15 @@ namespace UnityEngine.Video
 		double offset;
 		float startedAt;
 
-		public VideoClip clip { get; set; }
-		public string url { get; set; }
-		public bool playOnAwake { get; set; } = true;
-		public bool isLooping { get; set; }
+		[field: SerializeField] public VideoClip clip { get; set; }
+		[field: SerializeField] public string url { get; set; }
+		[field: SerializeField] public bool playOnAwake { get; set; } = true;
+		[field: SerializeField] public bool isLooping { get; set; }
 		public bool isPlaying { get; private set; }
 		public bool isPrepared { get; private set; }
-		public VideoRenderMode renderMode { get; set; }
-		public VideoAspectRatio aspectRatio { get; set; } = VideoAspectRatio.FitInside;
-		public VideoAudioOutputMode audioOutputMode { get; set; }
+		[field: SerializeField] public VideoRenderMode renderMode { get; set; }
+		[field: SerializeField] public VideoAspectRatio aspectRatio { get; set; } = VideoAspectRatio.FitInside;
+		[field: SerializeField] public VideoAudioOutputMode audioOutputMode { get; set; }
 		public double length { get { return clip != null ? clip.length : 0; } }
 		public double time { get { return isPlaying ? offset + Time.time - startedAt : offset; } }
 

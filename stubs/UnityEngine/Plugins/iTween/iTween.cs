@@ -120,6 +120,7 @@ public class iTween : MonoBehaviour
 	void Update()
 	{
 		if (over) return;
+		if (begin == null) { Destroy(this); return; } // a copy made by Instantiate carries no tween
 		elapsed += Time.deltaTime;
 		if (elapsed < delay) return;
 		if (step == null) step = begin();
