@@ -57,28 +57,35 @@ public class iTween : MonoBehaviour
 		Launch(target, "scale", args, self => t => tr.localScale = Lerp(from, to, t));
 	}
 
-	// Wobbles the scale by amount, dying out, and ends on the starting scale.
+	// Wobbles the scale by amount, dying out; the wobble is added to (and at the end taken from) whatever scale the object has.
 	public static void PunchScale(GameObject target, Vector3 amount, float time)
 	{
 		Launch(target, "punchscale", Hash("time", time), self =>
 		{
 			var tr = self.transform;
-			var from = tr.localScale;
-			return t => tr.localScale = from + amount * ((float)Math.Sin(t * Math.PI * 4) * (1f - t));
+			var applied = Vector3.zero;
+			return t =>
+			{
+				var off = t >= 1f ? Vector3.zero : amount * ((float)Math.Sin(t * Math.PI * 4) * (1f - t));
+				tr.localScale = tr.localScale - applied + off;
+				applied = off;
+			};
 		});
 	}
 
-	// Shakes the local position within amount, dying out, and ends on the starting position.
+	// Shakes the local position within amount, dying out; the shake is added to (and at the end taken from) the position.
 	public static void ShakePosition(GameObject target, Vector3 amount, float time)
 	{
 		Launch(target, "shakeposition", Hash("time", time), self =>
 		{
 			var tr = self.transform;
-			var from = tr.localPosition;
+			var applied = Vector3.zero;
 			return t =>
 			{
 				float k = 1f - t;
-				tr.localPosition = from + new Vector3(amount.x * Jitter(k), amount.y * Jitter(k), amount.z * Jitter(k));
+				var off = new Vector3(amount.x * Jitter(k), amount.y * Jitter(k), amount.z * Jitter(k));
+				tr.localPosition = tr.localPosition - applied + off;
+				applied = off;
 			};
 		});
 	}
