@@ -32,6 +32,12 @@ namespace QuavoTo {
 		public int DramaTypeId { get; set; }
 		/// <summary>エピソードリスト</summary>
 		public List<EpisodeMasterData> EpisodeList {get;set;}
+
+		/// <summary>GetUrl に渡すアイコンの大きさ</summary>
+		public static class Size {
+			public const int B480x270 = 2;
+			public const int B640x360 = 3;
+		}
 		
 		/// <summary>
 		/// ドラマアイコンURLを返す

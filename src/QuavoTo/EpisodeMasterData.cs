@@ -23,6 +23,12 @@ namespace QuavoTo {
 		/// <summary>チャプター番号</summary>
 		public int ChapterNum { get; set; }
 
+		/// <summary>GetUrl に渡すアイコンの大きさ</summary>
+		public static class Size {
+			public const int B160x090 = 2;
+			public const int B320x180 = 3;
+		}
+
 		public string GetUrl(int thumbnailTypeId) {
 			var _drama = MasterDataManager.Instance.GetDramaMasterData (DramaId);
 			if (_drama == null) {

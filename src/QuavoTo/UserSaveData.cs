@@ -6,17 +6,6 @@ using MsgPack;
 namespace QuavoTo
 {
 	/// <summary>
-	/// バイナリIOアイテム
-	/// </summary>
-	public interface IBinaryIOItem
-	{
-		void Write(BinaryWriter writer);
-
-		void Read(BinaryReader reader);
-	}
-
-
-	/// <summary>
 	/// ユーザーのセーブデータ
 	/// </summary>
 	[Serializable]

@@ -1,0 +1,9 @@
+using System;
+
+namespace OtomeBuilder
+{
+	[Serializable]
+	public class ImportSceneMasterData
+	{
+	}
+}
