@@ -13,7 +13,7 @@ namespace QuavoTo
 		// UserDataManager.UseDev と同じ判定 (PlayerPrefs "environment" かつデバッグビルド)
 		private static bool UseDev
 		{
-			get { return string.Equals(PlayerPrefs.GetString("environment"), "development") && Debug.isDebugBuild; }
+			get { return Debug.isDebugBuild && string.Equals(PlayerPrefs.GetString("environment"), "development"); }
 		}
 
 		private static string GetServerURL()

@@ -65,7 +65,7 @@ choice
 		var cmds = CommandParser.Parse(Script.Replace("\r\n", "\n"));
 		var nl = Environment.NewLine;
 		Assert.Equal(new[] {
-			"bg(cafe,a, b)", "NARRATOR:Narration." + nl + "Next line", "Mina: Hello, [name].", "A (B): Quoted speaker",
+			"bg(cafe,a, b)", "NARRATOR: Narration." + nl + "Next line", "Mina: Hello, [name].", "A (B): Quoted speaker",
 			"Mina:First page", "Mina:// kept: a page", "Mina:", "Mina:Last page", "@Mina show(smile,2)", "@Mina hide()",
 			"WAIT : 2", "WAIT INPUT", "PURCHASE : premium_gift", "purchase()", "CLEAR", "SET EXPRESSION : trust = 0 ",
 			"CONDITION START", "CONDITION : trust >= 3 ", "Mina: High.", "CONDITION : trust == 2 ", "Mina: Mid.", "CONDITION : 1 ", "Mina: Low.",

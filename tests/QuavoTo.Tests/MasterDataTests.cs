@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using MsgPack;
 using QuavoTo;
+using UnityEngine;
 using Xunit;
 
 public class MasterDataTests
@@ -84,15 +85,24 @@ public class MasterDataTests
 	[Fact]
 	public void ServerUrlsComeFromSettingsAndIconNamesAreMd5()
 	{
-		Environment.SetEnvironmentVariable("QUAVOTO_SERVER_URL", "http://game.test:81");
+		var settings = new[] { "QUAVOTO_SERVER_URL", "QUAVOTO_DEV_SERVER_URL", "UNITY_DEBUG_BUILD" };
+		foreach (var v in settings) Environment.SetEnvironmentVariable(v, null);
+		SaveTests.NewIO();
+		PlayerPrefs.SetString("environment", "development");
+		Assert.Equal("http://localhost:5080/files/", NetworkDefine.GetAssetURL());
 		try
 		{
-			Assert.Equal("http://game.test:81/api", NetworkDefine.GetApiURL());
-			Assert.Equal("http://game.test:81/oauth", NetworkDefine.GetOauthURL());
-			Assert.Equal("http://game.test:81/files/", NetworkDefine.GetAssetURL());
+			Environment.SetEnvironmentVariable("QUAVOTO_SERVER_URL", "http://game.test:81");
+			Environment.SetEnvironmentVariable("QUAVOTO_DEV_SERVER_URL", "http://dev.test/");
+			Assert.Equal(("http://game.test:81/api", "http://game.test:81/oauth", "http://game.test:81/files/"),
+				(NetworkDefine.GetApiURL(), NetworkDefine.GetOauthURL(), NetworkDefine.GetAssetURL()));
+			Environment.SetEnvironmentVariable("UNITY_DEBUG_BUILD", "1");
+			Assert.Equal("http://dev.test/api", NetworkDefine.GetApiURL());
 		}
-		finally { Environment.SetEnvironmentVariable("QUAVOTO_SERVER_URL", null); }
-		Assert.Equal("http://localhost:5080/files/", NetworkDefine.GetAssetURL());
+		finally
+		{
+			foreach (var v in settings) Environment.SetEnvironmentVariable(v, null);
+		}
 		Assert.Equal("900150983cd24fb0d6963f7d28e17f72", FileUtil.GetHashString("abc"));
 	}
 }
