@@ -1,0 +1,5 @@
+// Stands in for UnityEngine.UI.CanvasUpdate: the stages of a canvas rebuild.
+namespace UnityEngine.UI
+{
+	public enum CanvasUpdate { Prelayout = 0, Layout = 1, PostLayout = 2, PreRender = 3, LatePreRender = 4 }
+}
