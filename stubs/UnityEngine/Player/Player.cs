@@ -110,7 +110,7 @@ namespace UnityEngine
 				var live = handlers.Where(h => !(h is Selectable s) || s.IsInteractable()).ToList();
 				if (live.Count == 0 || !Raycastable(t))
 				{
-					if (strict) throw new ArgumentException(PathOf(t) + " is not interactable");
+					if (strict) throw new ArgumentException(PathOf(t) + (live.Count == 0 ? " is not interactable" : " lets touches through (CanvasGroup)"));
 					return;
 				}
 				var data = new BaseEventData();
