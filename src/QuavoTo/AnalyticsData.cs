@@ -20,6 +20,8 @@ namespace QuavoTo
 			{
 				case "click": return new UserClickBehavior();
 				case "review": return new ReviewAnalyticsData();
+				case "metrics": return new MetricsAnalyticsData();
+				case "asset_download": return new AssetDownloadAnalyticsData();
 				default: return null;
 			}
 		}

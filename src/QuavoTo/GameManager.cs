@@ -19,6 +19,11 @@ namespace QuavoTo
         public const int TEMPORARY_SLOT = 0;
         public const int DEFAULT_SAVE_SLOT = 1;
 
+        public enum SaveSlot
+        {
+            Normal = DEFAULT_SAVE_SLOT,
+        }
+
         [SerializeField]
         private Transform Wrap;
 

@@ -84,8 +84,8 @@ public class ModalLanguage :GNUIModal
         };
         var item = GNUIManager.LoadUIBase(
             "Items/SettingItem",
-            parent: m_Content,
-            data: newtsItemParam
+            _parent: m_Content,
+            param: newtsItemParam
         );
 
         m_loadObjList.Add(item.gameObject);

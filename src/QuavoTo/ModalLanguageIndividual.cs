@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using QuavoTo;
 using UnityEngine;
-using UserInterface;
 
 namespace QuavoTo
 {

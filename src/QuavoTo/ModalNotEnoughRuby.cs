@@ -3,8 +3,6 @@ using UnityEngine;
 using System.Collections;
 using UnityEngine.UI;
 using QuavoTo;
-using Store;
-using UserInterface;
 
 namespace QuavoTo
 {
@@ -53,7 +51,7 @@ public class ModalNotEnoughRuby : GNUIModal{
 		IDictionary<string, object> param = new Dictionary<string, object> ();
 		param.Add ("tab", "ruby");
 
-        GlobalSceneManager.ShowShop(param:param, close: true);
+        GlobalSceneManager.ShowShop(param:param, showHeader: true);
 	}
 
     void OnDestroy() {

@@ -4,8 +4,6 @@ using UnityEngine;
 using System.Collections;
 using UnityEngine.UI;
 using QuavoTo;
-using Store;
-using UserInterface;
 
 namespace QuavoTo
 {
@@ -94,7 +92,7 @@ public class ModalNotEnoughTicket : GNUIModal
 		IDictionary<string, object> param = new Dictionary<string, object> ();
 		param.Add ("tab", "ticket");
 
-        GlobalSceneManager.ShowShop(param:param, close: true);
+        GlobalSceneManager.ShowShop(param:param, showHeader: true);
 	}
 
     void OnDestroy() {

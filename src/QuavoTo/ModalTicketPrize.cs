@@ -1,4 +1,3 @@
-using GameEngineV1.Data;
 using UnityEngine;
 using UnityEngine.UI;
 using LitJson;

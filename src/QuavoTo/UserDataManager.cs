@@ -274,7 +274,7 @@ namespace QuavoTo {
 			if(newPointValue > 0) {
 				// 獲得ポイントであるnewPointValue[pt]を取得したよ！
 				string descripton = string.Format(SingletonMonoBehaviour<MasterDataManager>.Instance.I18N("POINT_GET_COMPLETE"), newPointValue.ToString());
-				GlobalSceneManager.ShowMessageModal(descripton, string.Empty, ()=>{}, overlay :true);
+				GlobalSceneManager.ShowMessageModal(descripton, string.Empty, ()=>{}, hideOtherModals: false);
 			}
 
 			SaveUserStatusData();

@@ -1,0 +1,9 @@
+namespace QuavoTo
+{
+	/// <summary>
+	/// ゲーム内の部品
+	/// </summary>
+	public class GNUIGameComponent : GNUIBase
+	{
+	}
+}
