@@ -409,7 +409,7 @@ namespace QuavoTo
 			foreach (XmlElement root in data)
 				foreach (XmlNode node in root.ChildNodes)
 				{
-					if (node.Attributes == null)
+					if (node.Attributes == null || node.Name == "include")
 						continue;
 
 					if (node.Name == "layer")
@@ -588,7 +588,8 @@ namespace QuavoTo
 						xw.WriteStartElement("layer");
 						foreach (var f in i.GetType().GetFields())
 						{
-							xw.WriteAttributeString(f.Name, f.GetValue(i).ToString());
+							if (f.GetValue(i) != null)
+								xw.WriteAttributeString(f.Name, f.GetValue(i).ToString());
 						}
 						xw.WriteEndElement();
 					}

@@ -318,6 +318,7 @@ namespace QuavoTo
                 },
                     () =>
                     {
+                        loading.Hide();
                     }
                     );
             }, true);

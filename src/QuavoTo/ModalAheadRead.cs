@@ -245,7 +245,7 @@ namespace QuavoTo
 				}else if (UserDataManager.Instance.UserStatus.TicketNum > 0) {
 					IDictionary<string, object> set = new Dictionary<string, object> ();
 					set.Add ("title", MasterDataManager.Instance.I18N ("NOT_ENOUGH_RUBY_EPISODE_START"));
-					UIManager.ShowModal (ModalName.MODAL_NOT_ENOUGH_RUBY, set, null, true);
+					GlobalSceneManager.ShowModal<ModalNotEnoughRuby>(ModalName.MODAL_NOT_ENOUGH_RUBY, set, null, true);
 				} else {
 					GlobalSceneManager.ShowModal<ModalNotEnoughTicket>(ModalName.MODAL_NOT_ENOUGH_TICKET, null, null, true);
 				}

@@ -39,8 +39,6 @@ namespace QuavoTo
 				Remap();
 			}
 
-			ValidateInputField();
-
 			if (Data != null)
 			{
 				title = Data.ContainsKey("title") ? (string)Data["title"] : string.Empty;
@@ -56,12 +54,13 @@ namespace QuavoTo
 			m_title.SetText(title);
 			m_message.SetText(message);
 			m_inputField.placeholder.GetComponent<Text>().text = placeholder;
-			m_inputField.text = defaultValue;
 			m_inputField.onValueChanged.AddListener((str) =>
 			{
 				m_text = m_inputField.text;
 				ValidateInputField();
 			});
+			m_inputField.text = defaultValue;
+			ValidateInputField();
 
 			BtnBlock = transform.Child<Button>(BTN_BLOCK, true);
 

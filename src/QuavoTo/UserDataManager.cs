@@ -28,6 +28,7 @@ namespace QuavoTo {
 		private struct BonusAsset { public int ruby, ticket; }
 		private BonusAsset loginBonus;
 		private BonusAsset episodeBonus;
+		private Coroutine giftTicketTimer;
 
 		public bool UseDev {
 			get {
@@ -109,7 +110,7 @@ namespace QuavoTo {
 			if(MasterDataManager.Instance.ExistI18NKey("REMIND_USER_IN_A_WEEK_TITLE") && MasterDataManager.Instance.ExistI18NKey("REMIND_USER_IN_A_WEEK")) {
 				var title = MasterDataManager.Instance.I18N("REMIND_USER_IN_A_WEEK_TITLE");
 				var message = MasterDataManager.Instance.I18N("REMIND_USER_IN_A_WEEK");
-				NotificationManager.Instance.Notify(title, message, 604800L, 10002);
+				NotificationManager.Instance.Notify(message, title, 604800L, 10002);
 			}
 		}
 
@@ -279,7 +280,10 @@ namespace QuavoTo {
 
 			SaveUserStatusData();
 
-			StartCoroutine(GiftTicketCountDownTimer());
+			if(giftTicketTimer != null) {
+				StopCoroutine(giftTicketTimer);
+			}
+			giftTicketTimer = StartCoroutine(GiftTicketCountDownTimer());
 		}
 
 		public void LoadAnalyticsData() {
@@ -399,7 +403,7 @@ namespace QuavoTo {
 			SingletonMonoBehaviour<NotificationManager>.Instance.ClearNotification(10001);
 			var title = MasterDataManager.Instance.I18N("TICKET_REFILL_TITLE");
 			var message = MasterDataManager.Instance.I18N("TICKET_REFILL_MESSAGE");
-			SingletonMonoBehaviour<NotificationManager>.Instance.Notify(title, message, GetTimeTillRefillTicekt(), 10001);
+			SingletonMonoBehaviour<NotificationManager>.Instance.Notify(message, title, GetTimeTillRefillTicekt(), 10001);
 
 			while(GetTimeTillRefillTicekt() > 0) {
 				yield return new WaitForSecondsRealtime(0.5f);

@@ -417,7 +417,7 @@ namespace QuavoTo.V1
 						SceneStateManager.GetState().ClearImmediate();
 					}
 
-					if (GameManager.Instance.LoadedSaveData != null && GameManager.Instance.LoadedSaveData.HistoryTextIDs != null)
+					if (CommandId >= startCommand && GameManager.Instance.LoadedSaveData != null && GameManager.Instance.LoadedSaveData.HistoryTextIDs != null)
 					{
 						GameManager.Instance.LoadedSaveData.HistoryTextIDs.Add(CommandId);
 					}
