@@ -21,13 +21,16 @@ namespace QuavoTo
 		public void Load(ChoiceStartCommand choiceStart)
 		{
 			var content = transform.Child(CONTENT, true) ?? transform;
-			foreach (var choice in choiceStart.choices)
+			for (int i = 0; i < choiceStart.choices.Count; i++)
 			{
-				AddRow(content, choice);
+				AddRow(content, choiceStart.choices[i], "Choice" + (i + 1));
 			}
 		}
 
-		void AddRow(Transform content, ChoiceCommand choice)
+		/// <summary>
+		/// 行の名前は上から Choice1, Choice2, ...
+		/// </summary>
+		void AddRow(Transform content, ChoiceCommand choice, string name)
 		{
 			bool premium = !string.IsNullOrEmpty(choice.Key);
 			var row = PrefabManager.LoadPrefab(premium ? ENGINE_V1_COMPONENT.PREMIUM_UI_CHOICE : ENGINE_V1_COMPONENT.QUESTION_UI_CHOICE, content);
@@ -35,6 +38,7 @@ namespace QuavoTo
 			{
 				return;
 			}
+			row.name = name;
 			var label = row.transform.Child<Text>(LABEL, true);
 			if (label != null)
 			{

@@ -285,7 +285,7 @@ namespace QuavoTo
 
 		#region Window
 		/// <summary>
-		/// ページを開いて積む。"Content" に中身を作り、"BtnBack" で閉じ、"BtnSetting" で settingModal を開く
+		/// ページを開いて積む。"Content" に中身を作り、"BtnBack" で閉じ（下にページがあるとき）、"BtnSetting" で settingModal を開く
 		/// </summary>
 		GNUIBase OpenPage(string prefab, IDictionary<string, object> param, string settingModal, Action<Transform> fill)
 		{
@@ -299,7 +299,13 @@ namespace QuavoTo
 			var back = page.transform.Child<Button>(BTN_BACK, true);
 			if (back != null)
 			{
-				back.onClick.AddListener(page.Hide);
+				back.onClick.AddListener(() =>
+				{
+					if (m_Windows.Count(w => w) > 1)
+					{
+						page.Hide();
+					}
+				});
 			}
 			var setting = page.transform.Child<Button>(BTN_SETTING, true);
 			if (setting != null && settingModal != null)

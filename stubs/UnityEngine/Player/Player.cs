@@ -228,7 +228,7 @@ namespace UnityEngine
 							break;
 						case Dropdown d:
 							var option = d.value >= 0 && d.value < d.options.Count ? d.options[d.value].text ?? "" : "";
-							parts.Add("[dropdown " + d.value + " " + Quote(option) + off + "]");
+							parts.Add("[dropdown " + d.value + " " + Quote(option) + off + " of " + string.Join(" ", d.options.Select(o => Quote(o.text ?? ""))) + "]");
 							shown.Add(d.captionText);
 							break;
 						case Slider sl: parts.Add("[slider " + sl.value.ToString("0.###", CultureInfo.InvariantCulture) + off + "]"); break;
