@@ -261,6 +261,8 @@ namespace QuavoTo
 					return;
 				foreach (var f in (typeof(Node)).GetFields())
 				{
+					if (f.Name == "id" || f.Name == "name" || f.Name == "x" || f.Name == "y")
+						continue;
 					object val = Convert.ChangeType(f.GetValue(other), f.FieldType);
 					f.SetValue(this, val);
 				}
