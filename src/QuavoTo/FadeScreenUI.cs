@@ -23,37 +23,58 @@ namespace QuavoTo
 		[SerializeField]
 		private Image m_Image;
 
+		float m_From;
+		float m_Start;
+		float m_Seconds;
+
 		public override void Init()
 		{
 			base.Init();
 			gameObject.SetActive(false);
 		}
 
+		/// <summary>
+		/// 色の覆いを seconds 秒で変える（時間待ちの間、Update が不透明度を進める）
+		/// </summary>
 		public IEnumerator FadeTask(FADE_TYPE type, float seconds, FADE_COLOR color)
 		{
 			if (!m_Image)
 			{
 				m_Image = GetComponentInChildren<Image>(true) ?? gameObject.AddComponent<Image>();
 			}
+			m_From = type == FADE_TYPE.OUT ? 0f : 1f;
+			m_Start = Time.time;
+			m_Seconds = seconds;
 			gameObject.SetActive(true);
-			Color c = Color.black;
-			float from = type == FADE_TYPE.OUT ? 0f : 1f;
-			for (float t = 0f; t < seconds; t += Time.deltaTime)
+			SetAlpha(m_From);
+			if (seconds > 0f)
 			{
-				if (!m_Image)
-				{
-					yield break;
-				}
-				c.a = Mathf.Lerp(from, 1f - from, t / seconds);
-				m_Image.color = c;
-				yield return null;
+				yield return new WaitForSeconds(seconds);
 			}
-			c.a = 1f - from;
-			m_Image.color = c;
+			if (!this)
+			{
+				yield break;
+			}
+			SetAlpha(1f - m_From);
 			if (type == FADE_TYPE.IN)
 			{
 				gameObject.SetActive(false);
 			}
+		}
+
+		void Update()
+		{
+			if (m_Seconds > 0f)
+			{
+				SetAlpha(Mathf.Lerp(m_From, 1f - m_From, (Time.time - m_Start) / m_Seconds));
+			}
+		}
+
+		void SetAlpha(float alpha)
+		{
+			Color c = Color.black;
+			c.a = alpha;
+			m_Image.color = c;
 		}
 	}
 }

@@ -33,7 +33,7 @@ public class EditorPreviewTests
 		return dir;
 	}
 
-	// The fades before the first line (0.5 s out, 0.5 s in) poll every frame, which the idle check does not wait for.
+	// Scene load, fade out and in (1 s), then the first line: more than one idle check may see, so run 2 s first.
 	static string Settle()
 	{
 		Host.Wait(2);
@@ -55,9 +55,8 @@ public class EditorPreviewTests
 		var dir = Boot();
 		try
 		{
-			var png = File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "Resources", "Custom", "res", "splash.png"));
 			var art = new[] { "cafe", "street", "normal", "smile" }.Select(n => Path.Combine(dir, n + ".png")).ToArray();
-			foreach (var a in art) File.WriteAllBytes(a, png);
+			foreach (var a in art) File.WriteAllBytes(a, Png);
 			var canvas = Path.Combine(dir, "canvas.xml");
 			File.WriteAllText(canvas, string.Format(Canvas, art));
 
@@ -81,6 +80,13 @@ public class EditorPreviewTests
 		finally { EditorInteractManager.OnDramaFinish(); }
 	}
 
+	static byte[] Png { get { return File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "Resources", "Custom", "res", "splash.png")); } }
+
+	static string Manifest(params string[] chapters)
+	{
+		return "<QuavoToManifest><PackageName>com.test.preview</PackageName><Engine><Version>1</Version></Engine><Episodes><EpisodeManifest><EpisodeId>7</EpisodeId><Chapters>" + string.Concat(chapters) + "</Chapters></EpisodeManifest></Episodes></QuavoToManifest>";
+	}
+
 	static string Chapter(int id, string canvas, string script, params string[] assets)
 	{
 		return "<ChapterManifest><ChapterId>" + id + "</ChapterId><Name>ch" + id + "</Name><Canvas>" + canvas + "</Canvas><Path>" + script + "</Path><Assets>"
@@ -99,15 +105,12 @@ public class EditorPreviewTests
 					+ "<image name=\"normal\" path=\"art/normal.png\"/><image name=\"smile\" path=\"art/smile.png\"/></variants></canvas>"),
 				("canvas/base.xml", "<canvas><layer name=\"bg\" camera=\"background\"/><image name=\"street\" layer=\"bg\" path=\"art/street.png\" visible=\"false\"/></canvas>"),
 				("scripts/one.txt", "() Wrong chapter.\n"), ("scripts/two.txt", Script) };
-			var png = File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "Resources", "Custom", "res", "splash.png"));
 			var cache = Path.Combine(dir, "cache", "assets", "com.test.preview");
 			Directory.CreateDirectory(cache);
 			foreach (var f in files) File.WriteAllText(Path.Combine(cache, FileUtil.GetHashString(f.path)), f.text);
-			foreach (var a in new[] { "art/street.png", "art/normal.png", "art/smile.png" }) File.WriteAllBytes(Path.Combine(cache, FileUtil.GetHashString(a)), png);
-			var manifest = "<QuavoToManifest><PackageName>com.test.preview</PackageName><Engine><Version>1</Version></Engine><Episodes><EpisodeManifest><EpisodeId>7</EpisodeId><Chapters>"
-				+ Chapter(1, "canvas/main.xml", "scripts/one.txt", "canvas/main.xml", "canvas/base.xml", "scripts/one.txt")
-				+ Chapter(2, "canvas/main.xml", "scripts/two.txt", "canvas/main.xml", "canvas/base.xml", "scripts/two.txt", "art/street.png", "art/normal.png", "art/smile.png")
-				+ "</Chapters></EpisodeManifest></Episodes></QuavoToManifest>";
+			foreach (var a in new[] { "art/street.png", "art/normal.png", "art/smile.png" }) File.WriteAllBytes(Path.Combine(cache, FileUtil.GetHashString(a)), Png);
+			var manifest = Manifest(Chapter(1, "canvas/main.xml", "scripts/one.txt", "canvas/main.xml", "canvas/base.xml", "scripts/one.txt"),
+				Chapter(2, "canvas/main.xml", "scripts/two.txt", "canvas/main.xml", "canvas/base.xml", "scripts/two.txt", "art/street.png", "art/normal.png", "art/smile.png"));
 
 			EditorInteractManager.PreviewManifest(manifest, 1, 2, 4);
 			var screen = Settle();
@@ -138,8 +141,7 @@ public class EditorPreviewTests
 			var cache = Path.Combine(dir, "cache", "assets", "com.test.preview");
 			Directory.CreateDirectory(cache);
 			File.WriteAllText(Path.Combine(cache, FileUtil.GetHashString("scripts/one.txt")), "() Wrong chapter.\n");
-			var manifest = "<QuavoToManifest><PackageName>com.test.preview</PackageName><Engine><Version>1</Version></Engine><Episodes><EpisodeManifest><EpisodeId>7</EpisodeId><Chapters>"
-				+ Chapter(1, "canvas/main.xml", "scripts/none.txt", "scripts/one.txt") + "</Chapters></EpisodeManifest></Episodes></QuavoToManifest>";
+			var manifest = Manifest(Chapter(1, "canvas/main.xml", "scripts/none.txt", "scripts/one.txt"));
 			foreach (var chapter in new[] { 2, 1 })
 			{
 				EditorInteractManager.PreviewManifest(manifest, 1, chapter, 1);

@@ -19,11 +19,13 @@ public class HomeTests
 
 	// A first start whose tutorial starts the prologue, read on for `taps` lines (the server then keeps a save,
 	// so the next start opens MainScene). Returns the game's folder.
-	static string Played(Server server, int taps = 0)
+	internal static string Played(Server server, int taps = 0)
 	{
 		using (var game = StartTests.FirstStart(server))
 		{
-			Assert.Contains("Canvas/TapArea", game.Send("tap TutorialThumbnailItem(Clone)"));
+			Assert.Contains("NameInputUI(Clone)", game.Send("tap TutorialThumbnailItem(Clone)"));
+			game.Send("type m_inputField Ann");
+			Assert.Contains(" Rain taps on the window", game.Send("tap m_okButton"));
 			for (int i = 0; i < taps; i++) game.Send("tap");
 			return game.Folder;
 		}
@@ -37,7 +39,7 @@ public class HomeTests
 	}
 
 	// Asks the server as the game's user (its uuid is in the game's PlayerPrefs): [code, params...].
-	static void Ask(Server server, string folder, params MessagePackObject[] request)
+	internal static void Ask(Server server, string folder, params MessagePackObject[] request)
 	{
 		var uuid = Regex.Match(File.ReadAllText(Path.Combine(folder, "persistent", "PlayerPrefs.json")), "\"uuid\":\"s:(\\w+)\"").Groups[1].Value;
 		var pack = MessagePackSerializer.Get<MessagePackObject>();
@@ -102,8 +104,9 @@ public class HomeTests
 				Assert.Contains(Product + "Title: \"Moonlit Café\"", game.Send("tap BtnBack"));
 				Assert.Contains(Main + "Content/DramaGroup(Clone)", game.Send("tap BtnBack"));
 
-				screen = game.Send("tap HeaderRubyItem(Clone)/BtnOpenShop");
-				Assert.Contains("ModalShop", File.Exists(Path.Combine(AppContext.BaseDirectory, "Resources/Prefabs/Modals/ModalShop.prefab")) ? screen : game.Errors);
+				Assert.Contains("ModalShop(Clone)/NavTab/rubiesToggle: [x]", game.Send("tap HeaderRubyItem(Clone)/BtnOpenShop"));
+				Assert.Contains(Main + "ShopHeader(Clone)/HeaderTicketItem(Clone)/BtnOpenShop", game.Send("tap ModalShop(Clone)/BtnClose"));
+				Assert.Contains("ModalShop(Clone)/NavTab/ticketsToggle: [x]", game.Send("tap HeaderTicketItem(Clone)/BtnOpenShop"));
 			}
 		}
 		finally { server.Stop(); }
@@ -182,13 +185,13 @@ public class HomeTests
 				Assert.DoesNotContain("ResetItem", screen);
 				Assert.Contains(Modal + "DownloadAllItem(Clone): [x]", game.Send("tap DownloadAllItem(Clone)"));
 				game.Send("tap BtnClose");
-				Assert.Contains("Want to taste the new roast?\"", game.Send("tap StartButton"));
+				Assert.Contains("ModalAd(Clone)", game.Send("tap StartButton"));
+				Assert.Contains(" Morning, Ann! Want to taste the new roast?\"", game.Send("tap ModalAd(Clone)/Window/BtnClose"));
 				game.Send("tap");
-			}
-			Assert.True(Save(folder, 103).CommandId > 1);
-			using (var game = Home(server, folder))
-			{
-				var screen = game.Send("tap DramaHorizontalGroupItem(Clone)");
+				Assert.Contains(Main + "Content/DramaGroup(Clone)", game.Send("tap BtnHome"));
+				Assert.True(Save(folder, 103).CommandId > 1);
+
+				screen = game.Send("tap DramaHorizontalGroupItem(Clone)");
 				Assert.Contains(Detail + "StartButton/Text: \"つづきから\"", screen);
 				screen = game.Send("tap BtnSetting");
 				Assert.Contains(Modal + "ResetItem(Clone)/Title: \"エピソードをリセット\"", screen);

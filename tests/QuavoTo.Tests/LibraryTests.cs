@@ -1,9 +1,12 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using QuavoTo;
 using UnityEngine;
+using UnityEngine.UI;
 using UnityStandardAssets.ImageEffects;
+using Velvero;
 using static QuavoTo.CameraManager;
 using Xunit;
 
@@ -143,5 +146,142 @@ public class LibraryTests
 		Assert.True(maxX == 0 && maxY > 0 && maxY <= 2, maxX + " " + maxY);
 		Host.Wait(0.5f);
 		Assert.Equal(Vector3.zero, bg.localPosition);
+	}
+
+	// A row of the virtual lists below: shows the index it is handed.
+	public class RowItem : MonoBehaviour, IDynamicScrollViewItem
+	{
+		public void onUpdateItem(int index, DynamicScrollView scrollView) { GetComponent<Text>().text = "Row " + index; }
+	}
+
+	static RectTransform Child(Transform parent, string name)
+	{
+		var rt = (RectTransform)new GameObject(name).transform;
+		rt.SetParent(parent, false);
+		return rt;
+	}
+
+	// A list as a view would hold it: ScrollRect (with its scrollbar "Bar") > Viewport (stretched) > Content > Row prototype.
+	static T List<T>(Transform canvas, string name, bool vertical, Vector2 size, Vector2 row, int count) where T : DynamicScrollView
+	{
+		var rt = Child(canvas, name);
+		rt.gameObject.SetActive(false);
+		rt.sizeDelta = size;
+		var viewport = Child(rt, "Viewport");
+		viewport.anchorMin = Vector2.zero;
+		viewport.anchorMax = Vector2.one;
+		viewport.sizeDelta = Vector2.zero;
+		var content = Child(viewport, "Content");
+		content.anchorMin = vertical ? new Vector2(0, 1) : Vector2.zero;
+		content.anchorMax = vertical ? Vector2.one : new Vector2(0, 1);
+		content.sizeDelta = Vector2.zero;
+		var proto = Child(content, "Row");
+		proto.sizeDelta = row;
+		proto.gameObject.AddComponent<Text>();
+		proto.gameObject.AddComponent<RowItem>();
+		var bar = Child(rt, "Bar").gameObject.AddComponent<Scrollbar>();
+		var scroll = rt.gameObject.AddComponent<ScrollRect>();
+		scroll.content = content;
+		if (vertical) scroll.verticalScrollbar = bar; else scroll.horizontalScrollbar = bar;
+		var view = rt.gameObject.AddComponent<T>();
+		view.itemPrototype = proto;
+		view.totalItemCount = count;
+		rt.gameObject.SetActive(true);
+		view.Load();
+		return view;
+	}
+
+	static string Rows(string list)
+	{
+		return string.Join(",", Player.Screen().Split('\n').Where(l => l.StartsWith("Lists/" + list + "/Viewport/Content/Row(Clone): "))
+			.Select(l => l.Substring(l.IndexOf('"')).Trim('"', ' ', '\r').Replace("Row ", "")));
+	}
+
+	// 50 rows of 100 in a 500 high list (6 copies), 10 columns of 200 in a 400 wide one (3 copies): the copies are
+	// placed at their index and renumbered as the bars move; a screen turn raises the resize event once.
+	[Fact]
+	public void ScrollViewsRecycleRowsAsTheBarMoves()
+	{
+		NewDir("Lists");
+		var canvas = new GameObject("Lists");
+		canvas.AddComponent<Canvas>();
+		var v = List<DynamicVScrollView>(canvas.transform, "V", true, new Vector2(400, 500), new Vector2(400, 100), 50);
+		var h = List<DynamicHScrollView>(canvas.transform, "H", false, new Vector2(400, 300), new Vector2(200, 300), 10);
+		Host.RunUntilIdle();
+		Assert.Equal(("0,1,2,3,4,5", "0,1,2"), (Rows("V"), Rows("H")));
+		Assert.Equal(new Vector2(400, 5000), v.transform.Find("Viewport/Content").GetComponent<RectTransform>().rect.size);
+		Assert.Equal(new Vector2(2000, 300), h.transform.Find("Viewport/Content").GetComponent<RectTransform>().rect.size);
+
+		Player.Slide("V/Bar", 0.5f);
+		Player.Slide("H/Bar", 0.5f);
+		Assert.Equal(("22,23,24,25,26,27", "4,5,6"), (Rows("V"), Rows("H")));
+		var rows = v.transform.Find("Viewport/Content").GetComponentsInChildren<RowItem>().Select(r => r.GetComponent<RectTransform>());
+		Assert.Equal(new[] { -2200f, -2300f, -2400f, -2500f, -2600f, -2700f }, rows.Select(r => r.anchoredPosition.y));
+		Assert.Equal(new[] { 800f, 1000f, 1200f }, h.transform.Find("Viewport/Content").GetComponentsInChildren<RowItem>().Select(r => r.GetComponent<RectTransform>().anchoredPosition.x));
+		Player.Slide("V/Bar", 0f);
+		Player.Slide("H/Bar", 1f);
+		Assert.Equal(("44,45,46,47,48,49", "7,8,9"), (Rows("V"), Rows("H")));
+		Player.Slide("V/Bar", 1f);
+		Assert.Equal("0,1,2,3,4,5", Rows("V"));
+
+		int resized = 0;
+		v.windowResizeEvent = () => resized++;
+		Host.Frame();
+		Screen.orientation = ScreenOrientation.LandscapeLeft;
+		Host.Frame();
+		Host.Frame();
+		Assert.Equal(1, resized);
+	}
+
+	// What the renderer was handed (the stand-in keeps it; Unity's CanvasRenderer has no getter).
+	static Mesh Drawn(Graphic g)
+	{
+		return (Mesh)typeof(CanvasRenderer).GetField("m_mesh", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(g.canvasRenderer);
+	}
+
+	// The DragonBones display draws the mesh built elsewhere: handed over on a pre-render rebuild unless culled, and
+	// every frame; with its own texture, else its material's.
+	[Fact]
+	public void UguiDisplayDrawsTheSharedMeshWithItsTexture()
+	{
+		Host.Reset();
+		var display = new GameObject("armature").AddComponent<DragonBones.UnityUGUIDisplay>();
+		var atlas = new Texture2D(2, 2);
+		display.material = new Material { mainTexture = atlas };
+		Assert.Same(atlas, display.mainTexture);
+		var skin = new Texture2D(4, 4);
+		display.texture = skin;
+		Assert.Same(skin, display.mainTexture);
+		display.texture = null;
+		Assert.Same(atlas, display.mainTexture);
+
+		var mesh = new Mesh();
+		display.sharedMesh = mesh;
+		display.canvasRenderer.cull = true;
+		display.Rebuild(CanvasUpdate.PreRender);
+		Assert.Null(Drawn(display));
+		display.canvasRenderer.cull = false;
+		display.Rebuild(CanvasUpdate.Layout);
+		Assert.Null(Drawn(display));
+		display.Rebuild(CanvasUpdate.PreRender);
+		Assert.Same(mesh, Drawn(display));
+		var next = new Mesh();
+		display.sharedMesh = next;
+		Host.Frame();
+		Assert.Same(next, Drawn(display));
+	}
+
+	[Fact]
+	public void SetLayerReachesInactiveChildren()
+	{
+		Host.Reset();
+		var root = new GameObject("root");
+		var child = Child(root.transform, "child");
+		var inner = Child(child, "inner");
+		inner.gameObject.SetActive(false);
+		root.setLayer(5);
+		Assert.Equal(new[] { 5, 5, 5 }, new[] { root.layer, child.gameObject.layer, inner.gameObject.layer });
+		root.setLayer(8, false);
+		Assert.Equal(new[] { 8, 5, 5 }, new[] { root.layer, child.gameObject.layer, inner.gameObject.layer });
 	}
 }

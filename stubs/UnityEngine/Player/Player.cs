@@ -188,9 +188,12 @@ namespace UnityEngine
 		}
 
 		// By exact path from a scene root ("Canvas/Menu/BtnStart"), else by path suffix (so a bare name too);
-		// among several, the last active one in hierarchy order (the top-most), else the last inactive one.
+		// among several, the last active one in hierarchy order (the top-most), else the last inactive one;
+		// "name#N" takes the Nth of them (from 1, in hierarchy order) instead of the last.
 		public static GameObject Find(string name)
 		{
+			int nth = 0, hash = name.LastIndexOf('#');
+			if (hash > 0 && int.TryParse(name.Substring(hash + 1), out nth)) name = name.Substring(0, hash);
 			var all = All().ToList();
 			var paths = all.Select(go => PathOf(go.transform)).ToList();
 			var tiers = new Func<int, bool>[] { i => paths[i] == name, i => paths[i].EndsWith("/" + name, StringComparison.Ordinal) };
@@ -198,7 +201,7 @@ namespace UnityEngine
 				foreach (var tier in tiers)
 				{
 					var hit = Enumerable.Range(0, all.Count).Where(i => tier(i) && (!activeOnly || all[i].activeInHierarchy)).ToList();
-					if (hit.Count > 0) return all[hit.Last()];
+					if (hit.Count > 0) return nth <= 0 ? all[hit.Last()] : nth <= hit.Count ? all[hit[nth - 1]] : null;
 				}
 			return null;
 		}
