@@ -181,6 +181,8 @@ namespace QuavoTo
 			{
 				m_GameUI.Next();
 			}
+			// Next はオート・早送りを止めるので、操作ボタンとトグルも戻す
+			GameManager.Instance.AutoStop();
 			GameManager.Instance.Next();
 		}
 

@@ -101,7 +101,7 @@ namespace QuavoTo
             {
                 GlobalSceneManager.ShowMessageModal(SingletonMonoBehaviour<MasterDataManager>.Instance.I18N("EPISODE_DATA_RESET"), string.Empty, () =>
                 {
-                    DramaMasterData dmd = SingletonMonoBehaviour<MasterDataManager>.Instance.GetDramaMasterData(DeviceUtil.GetPakcageName());
+                    DramaMasterData dmd = SingletonMonoBehaviour<GameManager>.Instance.LoadedDramaData;
                     EpisodeMasterData emd = SingletonMonoBehaviour<MasterDataManager>.Instance.GetEpisodeMasterData(SingletonMonoBehaviour<GameManager>.Instance.LoadedSaveData.EpisodeId);
 
                     Debug.LogFormat("emd.EpisodeId:{0}", emd);
@@ -354,7 +354,7 @@ namespace QuavoTo
                 }
                 else
                 {
-                    SingletonMonoBehaviour<UIManager>.Instance.ShowMessageModal( SingletonMonoBehaviour<MasterDataManager>.Instance.I18N("INVALID_NICKNAME"), string.Empty, null, null, true );
+                    GlobalSceneManager.ShowMessageModal( SingletonMonoBehaviour<MasterDataManager>.Instance.I18N("INVALID_NICKNAME"), string.Empty, null, null, true );
                 }
             }, false);
         }

@@ -88,12 +88,18 @@ public class IndividualTests
 				game.Send("pick CMBScreenResolutions 2");
 				Assert.DoesNotContain("Settings/", game.Send("tap BtnSaveSettings"));
 
+				// The user settings ask the name again (an empty one cannot be sent).
+				Assert.Contains("ModalInput(Clone)/m_inputField: [input \"Aki\"]", game.Send("tap BtnUserSettings"));
+				Assert.Contains("ModalInput(Clone)/m_okButton: [button (off)]", game.Send("type m_inputField"));
+				game.Send("type m_inputField Ren");
+				Assert.DoesNotContain("ModalInput", game.Send("tap m_okButton"));
+
 				// Continue: the last episode played; the name asked at the start is the one set in the menu.
 				Assert.Contains("ModalAd(Clone)/Window/BtnClose", game.Send("tap BtnContinueGame"));
-				Assert.Contains("NameInputUI(Clone)/m_inputField: [input \"Aki\"]", game.Send("tap ModalAd(Clone)/Window/BtnClose"));
+				Assert.Contains("NameInputUI(Clone)/m_inputField: [input \"Ren\"]", game.Send("tap ModalAd(Clone)/Window/BtnClose"));
 				Assert.Contains("context: \" Rain taps on the window of a small café.\"", game.Send("tap m_okButton"));
 				game.Send("tap");
-				Assert.Contains("context: \" I'm Mina. And you are Aki, right?", game.Send("tap"));
+				Assert.Contains("context: \" I'm Mina. And you are Ren, right?", game.Send("tap"));
 				NoExceptions(game);
 			}
 		}
@@ -168,14 +174,14 @@ public class IndividualTests
 			bool closed = false;
 			ModalLanguageIndividual.Show(() => closed = true);
 			Host.RunUntilIdle();
-			Assert.Contains("Canvas/Modals/ModalLanguage(Clone)/m_dropdown: [dropdown 1 \"日本語\" of \"English\" \"日本語\"]", Player.Screen());
+			Assert.Contains("Canvas/Modals/ModalLanguage(Clone)/LangList: [dropdown 1 \"日本語\" of \"English\" \"日本語\"]", Player.Screen());
 			Player.Tap("ModalLanguage(Clone)/BtnClose");
 			Assert.True(closed);
 			Assert.DoesNotContain("ModalLanguage", Player.Screen());
 
 			ModalLanguageIndividual.Show();
 			Host.RunUntilIdle();
-			Player.Pick("ModalLanguage(Clone)/m_dropdown", 0);
+			Player.Pick("ModalLanguage(Clone)/LangList", 0);
 			Player.Tap("ModalLanguage(Clone)/BtnSelect");
 			Assert.Equal(1, UserDataManager.Instance.UserStatus.LanguageId);
 			Assert.True(File.Exists(Path.Combine(folder, "cache", "ms", "lang", "1")));

@@ -13,20 +13,14 @@ using Xunit;
 // J22 library calls no screen makes, each on input made for it, in-process on a reset stand-in.
 public class LibraryTests
 {
-	static string NewDir(string name)
-	{
-		var dir = Path.Combine(Path.GetTempPath(), "QuavoTo.Tests." + name);
-		if (Directory.Exists(dir)) Directory.Delete(dir, true);
-		Directory.CreateDirectory(dir);
-		Host.Reset();
-		return dir;
-	}
-
 	// A canvas with an include, layers, every node form the editor writes; read, queried, edited, written back.
 	[Fact]
 	public void CanvasDataReadsIncludesAndRoundTripsThroughXml()
 	{
-		var dir = NewDir("Canvas");
+		Host.Reset();
+		var dir = Path.Combine(Path.GetTempPath(), "QuavoTo.Tests.Canvas");
+		if (Directory.Exists(dir)) Directory.Delete(dir, true);
+		Directory.CreateDirectory(dir);
 		ResourcesProvider.provider = ResourcesProvider.provider ?? new GameResProvider(); // the game's provider reads rooted paths as they are
 		File.WriteAllText(Path.Combine(dir, "base.xml"), "<canvas w=\"1\"><layer name=\"bg\" camera=\"background\"/><image name=\"cafe\" layer=\"bg\" path=\"bg.png\"/></canvas>");
 		File.WriteAllText(Path.Combine(dir, "cat_tex.json"), "{\"imagePath\": \"cat_tex.png\"}");
@@ -202,7 +196,7 @@ public class LibraryTests
 	[Fact]
 	public void ScrollViewsRecycleRowsAsTheBarMoves()
 	{
-		NewDir("Lists");
+		Host.Reset();
 		var canvas = new GameObject("Lists");
 		canvas.AddComponent<Canvas>();
 		var v = List<DynamicVScrollView>(canvas.transform, "V", true, new Vector2(400, 500), new Vector2(400, 100), 50);

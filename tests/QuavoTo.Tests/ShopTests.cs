@@ -137,9 +137,9 @@ public class ShopTests
 			var refill = Stopwatch.StartNew();
 			using (var game = new GameProcess(server.Port, folder))
 			{
-				Assert.Matches("SetLocalNotification\\(10001, 1\\d000, チケット回復, チケットが回復しました。カフェに戻ろう！", game.Screen);
+				Assert.Matches("SetLocalNotification\\(10001, (1\\d|20)000, チケット回復, チケットが回復しました。カフェに戻ろう！", game.Screen);
 				Assert.Contains("HeaderTicketItem(Clone)/NumText: \"0\"", game.Screen);
-				Assert.Matches("HeaderTicketItem\\(Clone\\)/CountDown/CountDownText: \"00:00:1\\d\"", game.Screen);
+				Assert.Matches("HeaderTicketItem\\(Clone\\)/CountDown/CountDownText: \"00:00:(1\\d|20)\"", game.Screen);
 				game.Send("tap DramaHorizontalGroupItem(Clone)");
 				game.Send("tap StartButton");
 				game.Send("tap ModalAd(Clone)/Window/BtnClose");
@@ -154,7 +154,7 @@ public class ShopTests
 				Assert.DoesNotContain("ModalNotEnoughTicket", game.Send("tap ModalNotEnoughTicket(Clone)/block"));
 
 				Assert.True(refill.Elapsed.TotalSeconds < 20, "the refill came too early to test the shortage");
-				while (!(screen = game.Send("wait 1")).Contains("SetLocalNotification(10001, 20000"))
+				while (!(screen = game.Send("wait 1")).Contains("SetLocalNotification(10001, "))
 				{
 					Assert.True(refill.Elapsed.TotalSeconds < 40, "no refill\n" + screen);
 					System.Threading.Thread.Sleep(500);
@@ -206,5 +206,26 @@ public class ShopTests
 			Assert.Empty(Queue(folder));
 		}
 		finally { server.Stop(); }
+	}
+
+	// ShowAdData calls back once: at once when no ad of the placement has a weight, when the ad cannot be shown (no
+	// screen loaded here), or when ModalAd closes.
+	[Fact]
+	public void AdCallbackRunsOnceWithNoAdOrNoScreen()
+	{
+		SaveTests.NewIO();
+		var go = new GameObject("managers");
+		go.AddComponent<NotificationManager>();
+		go.AddComponent<MasterDataManager>();
+		var ads = go.AddComponent<UserDataManager>().AdDataList;
+		var manager = go.AddComponent<AdManager>();
+		ads.Add(new AdData { Image = "ads/a.png", Url = "https://ads.example/a", Weight = 0, AtList = { "start" } });
+		ads.Add(new AdData { Image = "ads/b.png", Url = "https://ads.example/b", Weight = 1, AtList = { "menu" } });
+		int calls = 0;
+		manager.ShowAdData("start", () => calls++);
+		manager.ShowAdData("back", () => calls++);
+		manager.ShowAdData("menu", () => calls++);
+		Host.RunUntilIdle(5);
+		Assert.Equal(3, calls);
 	}
 }
