@@ -71,7 +71,7 @@ public class ModalSurvey : GNUIModal
         }
         var item = Instantiate(m_baseItem, new Vector3(), new Quaternion(), m_content);
         item.Child<Text>(ITEM_LABEL,true).text = label; 
-        item.GetComponentsInChildren<Toggle>().ForEach(t=> {
+        item.GetComponentsInChildren<Toggle>(true).ForEach(t=> {
             t.name = name;                    
             EventTrigger.Entry entry = new EventTrigger.Entry();
             entry.eventID = EventTriggerType.PointerClick;

@@ -9,10 +9,13 @@ public class ChapterEndTests
 	const string End = Modals + "ModalChapterEnd(Clone)/", Start = Modals + "ModalChapterStart(Clone)/", GameEnd = Modals + "ModalGameEnd(Clone)/";
 	const string Confirm = Modals + "ModalMessage(Clone)/message: \"この章をやり直しますか？\"";
 
-	// A first start whose tutorial starts the prologue, the name given.
+	// A first start of the single-drama build whose tutorial starts the prologue, the name given.
 	static GameProcess Named(Server server)
 	{
-		var game = StartTests.FirstStart(server);
+		var folder = GameProcess.NewFolder();
+		var game = new GameProcess(server.Port, folder, IndividualTests.SingleDramaBuild(folder));
+		game.Send("pick m_dropdown 1");
+		game.Send("tap BtnSelect");
 		game.Send("tap TutorialThumbnailItem(Clone)");
 		game.Send("type m_inputField Ann");
 		Assert.Contains(Line + "\" Rain taps on the window of a small café.\"", game.Send("tap m_okButton"));
@@ -34,7 +37,8 @@ public class ChapterEndTests
 	// The prologue's end: its message, then ModalEpisodeSelect with the one normal episode. Episode 1 (its save moved
 	// to chapter 3 on the server) ends its last released chapter: ModalChapterStart opens chapter 4 for a ticket; the
 	// episode's end asks a review (due on a first end), then ModalGameEnd, whose chapter restart spends a ticket and
-	// whose next end skips the review; home goes back to MainScene.
+	// whose next end skips the review; its drama link opens; restarting all (a single-drama build: the drama is the
+	// app's) starts the prologue over; home saves and goes back to MainScene.
 	[Fact]
 	public void ChapterEndsLeadToTheNextChapterTheEpisodeSelectAndTheGameEnd()
 	{
@@ -48,7 +52,7 @@ public class ChapterEndTests
 				Assert.DoesNotContain("BtnRestartWithTicket", screen);
 				Assert.Contains(End + "ShopHeader(Clone)/HeaderTicketItem(Clone)/NumText: \"5\"", screen);
 				Assert.Contains(Confirm, game.Send("tap BtnRestartChapter"));
-				screen = game.Send("tap ok");
+				game.Send("tap ok");
 				Assert.Contains(Line + "\" Rain taps on the window of a small café.\"", game.Send("tap ModalAd(Clone)/Window/BtnClose"));
 				Assert.Contains(End + "BtnContinue: [button]", game.Send("tap BtnFastForward"));
 				game.Send("tap BtnContinue");
@@ -87,8 +91,13 @@ public class ChapterEndTests
 				Assert.Contains(GameEnd + "BtnDramaLink: [button]", screen);
 				Assert.DoesNotContain("ModalReview", screen);
 				Assert.Contains("OpenURL ", game.Send("tap ModalGameEnd(Clone)/BtnDramaLink"));
+				Assert.Contains(Modals + "ModalMessage(Clone)/message: \"このエピソードを最初からやり直しますか？\"", game.Send("tap BtnRestartAll"));
+				game.Send("tap ok");
+				Assert.Contains(Line + "\" Rain taps on the window of a small café.\"", game.Send("tap ModalAd(Clone)/Window/BtnClose"));
 				screen = game.Send("tap BtnHome");
 				Assert.Contains("Canvas/Windows/MainPage(Clone)/ShopHeader(Clone)/HeaderTicketItem(Clone)/NumText: \"2\"", screen);
+				Assert.DoesNotContain("Exception", game.Errors);
+				Assert.DoesNotContain(".prefab:", game.Errors);
 			}
 		}
 		finally { server.Stop(); }
@@ -132,6 +141,7 @@ public class ChapterEndTests
 				HomeTests.Ask(server, folder, "080002", 1, 1); // 2 rubies on the server, 7 in the game
 				screen = game.Send("tap BtnReadAhead");
 				Assert.Contains(Ahead + "BtnReadAhead", screen);
+				Assert.DoesNotContain("ModalNotEnoughRuby", screen);
 				Assert.DoesNotContain("Day two", screen);
 				HomeTests.Ask(server, folder, "012003", 4, 5);
 				Assert.Contains(Line + "\" Day two of the roast. Better, right?\"", game.Send("tap BtnReadAhead") + game.Send("tap ModalAd(Clone)/Window/BtnClose"));
@@ -144,6 +154,7 @@ public class ChapterEndTests
 				Assert.Matches("ModalComingSoon\\(Clone\\)/CoolDownTime: \"(01:00:00:00|23:59:[0-5]\\d)\"", screen);
 				Assert.DoesNotContain("ModalAheadRead", screen);
 				Assert.Contains(Modals + "ModalNotEnoughTicket(Clone)", game.Send("tap BtnRestart"));
+				Assert.DoesNotContain("Exception", game.Errors);
 			}
 		}
 		finally { server.Stop(); }

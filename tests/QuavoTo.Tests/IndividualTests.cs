@@ -15,7 +15,7 @@ public class IndividualTests
 	const string Header = "IndividualScreen/ShopHeader(Clone)/";
 
 	// A Resources copy whose config names the drama, a 10 s intro (movie header only) and a menu tune.
-	static Dictionary<string, string> SingleDramaBuild(string folder)
+	internal static Dictionary<string, string> SingleDramaBuild(string folder)
 	{
 		var from = Path.Combine(Path.GetDirectoryName(typeof(Scenes).Assembly.Location), "Resources");
 		var to = Path.Combine(folder, "resources");

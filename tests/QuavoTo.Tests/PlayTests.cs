@@ -148,7 +148,7 @@ public class PlayTests
 
 	// The play controls: pause (the next touch resumes, the one after goes on), the backlog of the lines read, auto
 	// (its toggle stays while the other buttons hide; a touch stops it, the buttons come back and the story waits),
-	// home and back to the same line, then fast-forward to the chapter's end.
+	// home and back to the same line (the backlog as it was), then fast-forward to the chapter's end.
 	[Fact]
 	public void ControlsPauseShowTheBacklogAutoPlayGoHomeAndFastForward()
 	{
@@ -189,6 +189,9 @@ public class PlayTests
 				game.Send("tap DramaGroupItem(Clone)");
 				game.Send("tap StartButton");
 				Assert.Contains(line, game.Send("tap ModalAd(Clone)/Window/BtnClose"));
+				var rows = game.Send("tap BtnStory").Split('\n').Where(l => l.StartsWith(Log)).ToList();
+				Assert.True(rows.Count > 2 && rows[0] == Log + Rain && rows.Distinct().Count() == rows.Count, string.Join("\n", rows));
+				game.Send("tap BtnClose");
 
 				screen = game.Send("tap BtnFastForward");
 				Assert.Contains(Line + "\" You warm your hands on the cup.\"", screen);

@@ -73,7 +73,9 @@ public class StartTests
 			{
 				var screen = game.Send("tap TutorialThumbnailItem(Clone)");
 				Assert.Contains("Canvas/TapArea: [button]", screen);
-				Assert.Contains("GameTextUI(Clone)/textbg/context: \" Rain taps on the window of a small café.\"", screen);
+				Assert.Contains("NameInputUI(Clone)/m_inputField", screen);
+				game.Send("type m_inputField Ann");
+				Assert.Contains("GameTextUI(Clone)/textbg/context: \" Rain taps on the window of a small café.\"", game.Send("tap m_okButton"));
 			}
 		}
 		finally { server.Stop(); }
