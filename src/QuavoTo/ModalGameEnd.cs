@@ -106,8 +106,8 @@ namespace QuavoTo
 				string.Empty,
 				() =>
 				{
-					//PackageNameから、dmdを割り出す
-					var dramaMasterData = MasterDataManager.Instance.GetDramaMasterData(DeviceUtil.GetPakcageName());
+					//遊んでいるドラマのdmd
+					var dramaMasterData = GameManager.Instance.LoadedDramaData;
 					var episodeId = dramaMasterData.EpisodeList.First().EpisodeId;
 					var episodeMasterData = MasterDataManager.Instance.GetEpisodeMasterData(episodeId);
 
@@ -125,7 +125,7 @@ namespace QuavoTo
 								{
 									loading.Hide();
 
-									dramaMasterData = MasterDataManager.Instance.GetDramaMasterData(DeviceUtil.GetPakcageName());
+									dramaMasterData = MasterDataManager.Instance.GetDramaMasterData(dramaMasterData.DramaId);
 									GameManager.Instance.RequestGameStart(dramaMasterData.DramaId, dramaMasterData.EpisodeList.First().EpisodeId, 1);
 								}
 							}, () =>
