@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using System.Collections;
 using System.Collections.Generic;
 using System;
 using System.Linq;
@@ -129,18 +128,10 @@ public class ModalShop : GNUIModal
     {
         
             if (!SingletonMonoBehaviour<PurchaseManager>.Instance.IsInitialized())
-                SingletonMonoBehaviour<ApiManager>.Instance.RequestShopProduct(() => StartCoroutine(WaitForStore(OnFinish)), OnError);
+                SingletonMonoBehaviour<ApiManager>.Instance.RequestShopProduct(OnFinish, OnError);
             else 
                 OnFinish();
         
-    }
-
-    // the store reports its products on a later frame; the tabs list only products it has (a few seconds at most)
-    IEnumerator WaitForStore(Action OnFinish)
-    {
-        float until = Time.realtimeSinceStartup + 5f;
-        yield return new WaitUntil(() => SingletonMonoBehaviour<PurchaseManager>.Instance.IsInitialized() || Time.realtimeSinceStartup > until);
-        OnFinish();
     }
 
     void ClearObjects()

@@ -6,11 +6,8 @@ namespace UnityEngine.Purchasing
 		public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
 		{
 			var store = new UnpaidStore(listener, builder.products);
-			Host.Post(() =>
-			{
-				if (store.products.all.Length == 0) listener.OnInitializeFailed(InitializationFailureReason.NoProductsAvailable);
-				else listener.OnInitialized(store, store);
-			});
+			if (store.products.all.Length == 0) listener.OnInitializeFailed(InitializationFailureReason.NoProductsAvailable);
+			else listener.OnInitialized(store, store);
 		}
 	}
 }
