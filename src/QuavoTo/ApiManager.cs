@@ -152,7 +152,9 @@ namespace QuavoTo
 
 		public void RequestStoryEnd(UserSaveData saveData, Action cbSuccess = null, Action cbFailed = null)
 		{
-			Request(cbSuccess, cbFailed, ApiDefine.US_STORY_END, Pack(saveData));
+			// the chapter bonus (ModalRubyPrize) goes over what cbSuccess shows and gives it back when closed
+			Request(() => { if (cbSuccess != null) cbSuccess(); SingletonMonoBehaviour<UserDataManager>.Instance.AnnounceEpisodeBonus(); },
+				cbFailed, ApiDefine.US_STORY_END, Pack(saveData));
 		}
 
 		public void RequestSubscribeEvent(string eventKey, string userToken, bool remoteRegist = true, Action cbSuccess = null, Action cbFailed = null)

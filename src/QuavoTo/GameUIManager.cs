@@ -29,11 +29,7 @@ namespace QuavoTo
 		public UnityEvent OnDramaAccelerate = new UnityEvent();
 		public UnityEvent OnDramaAccelerateStops = new UnityEvent();
 
-		readonly List<GNUIBase> m_Modals = new List<GNUIBase>();
-		/// <summary>
-		/// 下のモーダルを隠して開いたもの（閉じたとき、ここまでを再表示する）
-		/// </summary>
-		readonly List<GNUIBase> m_HidingModals = new List<GNUIBase>();
+		readonly ModalStack m_Modals = new ModalStack();
 		GameTextUI m_GameText;
 		GameUI m_GameUI;
 		Transform m_DebugUI;
@@ -79,21 +75,7 @@ namespace QuavoTo
 
 		void Update()
 		{
-			var top = m_Modals.LastOrDefault();
-			m_Modals.RemoveAll(m => !m);
-			m_HidingModals.RemoveAll(m => !m);
-			if ((object)top != null && !top && m_Modals.Count > 0)
-			{
-				for (int i = m_Modals.Count - 1; i >= 0; i--)
-				{
-					SetShown(m_Modals[i], true);
-					if (m_HidingModals.Contains(m_Modals[i]))
-					{
-						break;
-					}
-				}
-				m_Modals[m_Modals.Count - 1].Resume();
-			}
+			m_Modals.Update();
 			ShowDebugInfo();
 		}
 
@@ -136,7 +118,6 @@ namespace QuavoTo
 			m_ComponentWrap.DestroyChildren();
 			m_ModalWrap.DestroyChildren();
 			m_Modals.Clear();
-			m_HidingModals.Clear();
 			m_Paused = false;
 		}
 
@@ -173,7 +154,7 @@ namespace QuavoTo
 		/// </summary>
 		public void OnScreenTap()
 		{
-			if (m_Modals.Any(m => m))
+			if (m_Modals.Top != null)
 			{
 				return;
 			}
@@ -247,42 +228,10 @@ namespace QuavoTo
 			}
 		}
 
-		/// <summary>
-		/// 隠す（非アクティブにはしない: 隠れたモーダルのコルーチンやコールバックは動き続ける）
-		/// </summary>
-		static void SetShown(GNUIBase ui, bool shown)
-		{
-			var group = ui.GetComponent<CanvasGroup>() ?? ui.gameObject.AddComponent<CanvasGroup>();
-			group.alpha = shown ? 1f : 0f;
-			group.interactable = shown;
-			group.blocksRaycasts = shown;
-		}
-
-		void Push(GNUIBase modal, bool hideOtherModals)
-		{
-			if (hideOtherModals)
-			{
-				m_Modals.Where(m => m).ToList().ForEach(m => SetShown(m, false));
-				m_HidingModals.Add(modal);
-			}
-			m_Modals.Add(modal);
-		}
-
 		public static GNUIBase ShowModal<T>(string name, IDictionary<string, object> param = null, Action<IDictionary<string, object>> cb = null, bool hideOtherModals = true) where T : GNUIBase
 		{
 			var ui = Current;
-			if (ui == null)
-			{
-				return null;
-			}
-			var modal = GNUIManager.LoadUIBase<T>(name, ui.m_ModalWrap, null, false);
-			if (modal == null)
-			{
-				return null;
-			}
-			ui.Push(modal, hideOtherModals);
-			GNUIManager.InitialiseUI(modal, param, cb);
-			return modal;
+			return ui == null ? null : ui.m_Modals.Show<T>(name, ui.m_ModalWrap, param, cb, hideOtherModals);
 		}
 
 		public static GNUIBase ShowModal(string name, IDictionary<string, object> param = null, Action<IDictionary<string, object>> cb = null, bool hideOtherModals = true)
@@ -296,18 +245,16 @@ namespace QuavoTo
 		public static void ShowModal(GNUIBase modal)
 		{
 			var ui = Current;
-			if (ui == null)
+			if (ui != null)
 			{
-				return;
+				ui.m_Modals.Show(modal);
 			}
-			ui.Push(modal, true);
-			GNUIManager.InitialiseUI(modal);
 		}
 
 		public static bool IsModalActivated(Type type)
 		{
 			var ui = Instance;
-			return ui != null && ui.m_Modals.Any(m => m && type.IsInstanceOfType(m));
+			return ui != null && ui.m_Modals.Open.Any(m => type.IsInstanceOfType(m));
 		}
 
 		public void ShowMessageModal(string message, string title = "", Action cbOk = null, Action cbCancel = null, bool hideOtherModals = true)

@@ -30,7 +30,7 @@ namespace QuavoTo
 		public Transform m_ModalObj;
 
 		readonly List<GNUIBase> m_Windows = new List<GNUIBase>();
-		readonly List<GNUIBase> m_Modals = new List<GNUIBase>();
+		readonly ModalStack m_Modals = new ModalStack();
 		/// <summary>
 		/// ページの中身を作り直す処理（再表示のたびに呼ぶ）
 		/// </summary>
@@ -73,24 +73,13 @@ namespace QuavoTo
 
 		void Update()
 		{
-			var top = m_Modals.LastOrDefault();
-			m_Modals.RemoveAll(m => !m);
-			if (!ReferenceEquals(top, null) && !top)
+			if (m_Modals.Update())
 			{
-				var next = m_Modals.LastOrDefault();
-				if (next != null)
-				{
-					SetShown(next, true);
-					next.Resume();
-				}
-				else
-				{
-					ResumeActiveWindow();
-				}
+				ResumeActiveWindow();
 			}
 			var topWindow = m_Windows.LastOrDefault();
 			m_Windows.RemoveAll(w => !w);
-			if (!ReferenceEquals(topWindow, null) && !topWindow && m_Modals.Count == 0)
+			if (!ReferenceEquals(topWindow, null) && !topWindow && m_Modals.Top == null)
 			{
 				ResumeActiveWindow();
 			}
@@ -106,7 +95,7 @@ namespace QuavoTo
 		/// </summary>
 		void OnBackKey()
 		{
-			var modal = m_Modals.LastOrDefault(m => m);
+			var modal = m_Modals.Top;
 			if (modal != null)
 			{
 				if (GlobalSceneManager.overrideBackHidingModals != GlobalSceneManager.HidingModalsOverride.FALSE)
@@ -118,17 +107,6 @@ namespace QuavoTo
 			{
 				m_Windows.Last(w => w).Hide();
 			}
-		}
-
-		/// <summary>
-		/// 隠す（非アクティブにはしない: 隠れたモーダルのコルーチンやコールバックは動き続ける）
-		/// </summary>
-		static void SetShown(GNUIBase ui, bool shown)
-		{
-			var group = ui.GetComponent<CanvasGroup>() ?? ui.gameObject.AddComponent<CanvasGroup>();
-			group.alpha = shown ? 1f : 0f;
-			group.interactable = shown;
-			group.blocksRaycasts = shown;
 		}
 
 		public void Activate(bool active)
@@ -151,7 +129,7 @@ namespace QuavoTo
 			{
 				return;
 			}
-			SetShown(window, true);
+			ModalStack.SetShown(window, true);
 			window.Resume();
 			Action refill;
 			if (m_Refill.TryGetValue(window, out refill))
@@ -174,30 +152,10 @@ namespace QuavoTo
 			}
 		}
 
-		void Push(GNUIBase modal, bool hideOtherModals)
-		{
-			if (hideOtherModals)
-			{
-				m_Modals.Where(m => m).ToList().ForEach(m => SetShown(m, false));
-			}
-			m_Modals.Add(modal);
-		}
-
 		public static GNUIBase ShowModal<T>(string prefab, IDictionary<string, object> param = null, Action<IDictionary<string, object>> cb = null, bool hideOtherModals = true) where T : GNUIBase
 		{
 			var ui = Current;
-			if (ui == null)
-			{
-				return null;
-			}
-			var modal = GNUIManager.LoadUIBase<T>(prefab, ui.m_ModalObj, null, false);
-			if (modal == null)
-			{
-				return null;
-			}
-			ui.Push(modal, hideOtherModals);
-			GNUIManager.InitialiseUI(modal, param, cb);
-			return modal;
+			return ui == null ? null : ui.m_Modals.Show<T>(prefab, ui.m_ModalObj, param, cb, hideOtherModals);
 		}
 
 		public static GNUIBase ShowModal(string prefab, IDictionary<string, object> param = null, Action<IDictionary<string, object>> cb = null, bool hideOtherModals = true)
@@ -211,12 +169,10 @@ namespace QuavoTo
 		public static void ShowModal(GNUIBase modal)
 		{
 			var ui = Current;
-			if (ui == null)
+			if (ui != null)
 			{
-				return;
+				ui.m_Modals.Show(modal);
 			}
-			ui.Push(modal, true);
-			GNUIManager.InitialiseUI(modal);
 		}
 
 		public void ShowMessageModal(string message, string title = "", Action cbOk = null, Action cbCancel = null, bool hideOtherModals = true)
@@ -294,7 +250,7 @@ namespace QuavoTo
 			{
 				return null;
 			}
-			m_Windows.Where(w => w).ToList().ForEach(w => SetShown(w, false));
+			m_Windows.Where(w => w).ToList().ForEach(w => ModalStack.SetShown(w, false));
 			m_Windows.Add(page);
 			var back = page.transform.Child<Button>(BTN_BACK, true);
 			if (back != null)

@@ -47,7 +47,8 @@ public class ChapterEndTests
 		{
 			using (var game = Named(server))
 			{
-				var screen = game.Send("tap BtnFastForward");
+				game.Send("tap BtnFastForward");
+				var screen = game.Send("tap BtnOk"); // the chapter bonus
 				Assert.Contains(End + "BtnRestartChapter: [button]", screen);
 				Assert.DoesNotContain("BtnRestartWithTicket", screen);
 				Assert.Contains(End + "ShopHeader(Clone)/HeaderTicketItem(Clone)/NumText: \"5\"", screen);
@@ -66,7 +67,8 @@ public class ChapterEndTests
 				HomeTests.Ask(server, game.Folder, "050016", 1, 102, 3, 1);
 				game.Send("tap EpisodeSelectThumbnail(Clone)");
 				Assert.Contains(Line + "\" Can you keep a secret, Ann?\"", game.Send("tap ModalAd(Clone)/Window/BtnClose"));
-				screen = game.Send("tap BtnFastForward");
+				game.Send("tap BtnFastForward");
+				screen = game.Send("tap BtnOk");
 				Assert.Contains(Start + "Title: \"Episode 1: Night Shift\"", screen);
 				Assert.Contains(Start + "BtnContinue/Text: \"第4章をはじめる\"", screen);
 				Assert.Contains(Start + "RestartText: \"第3章をやり直す\"", screen);
@@ -75,7 +77,8 @@ public class ChapterEndTests
 				game.Send("tap BtnContinue");
 				Assert.Contains(Line + "\" Closing time. Thank you for tonight.\"", game.Send("tap ModalAd(Clone)/Window/BtnClose"));
 
-				screen = game.Send("tap BtnFastForward");
+				game.Send("tap BtnFastForward");
+				screen = game.Send("tap BtnOk");
 				Assert.Contains(Modals + "ModalReview(Clone)/Stars/Star5: [image star] [button]", screen);
 				Assert.DoesNotContain("ModalGameEnd", screen);
 				Assert.Contains(Modals + "ModalReview(Clone)/Stars/Star4: [image star_on] [button]", game.Send("tap Star4"));
@@ -121,7 +124,8 @@ public class ChapterEndTests
 				game.Send("tap DramaHorizontalGroupItem(Clone)");
 				game.Send("tap StartButton");
 				Assert.Contains(Line + "\" Morning, Ann! Want to taste the new roast?\"", game.Send("tap ModalAd(Clone)/Window/BtnClose"));
-				var screen = game.Send("tap");
+				game.Send("tap");
+				var screen = game.Send("tap BtnOk");
 				Assert.Contains(Ahead + "Title: \"Daily: Morning Roast\"", screen);
 				Assert.Contains(Ahead + "Schedule: \"毎日更新\"", screen);
 				Assert.Contains(Ahead + "Ruby: \"3\"", screen);
@@ -147,7 +151,8 @@ public class ChapterEndTests
 				Assert.Contains(Line + "\" Day two of the roast. Better, right?\"", game.Send("tap BtnReadAhead") + game.Send("tap ModalAd(Clone)/Window/BtnClose"));
 
 				HomeTests.Ask(server, folder, "080002", 2, 4); // no ticket left: the chapter's end tells the game
-				screen = game.Send("tap");
+				game.Send("tap");
+				screen = game.Send("tap BtnOk");
 				Assert.Contains(Soon + "Title: \"Daily: Morning Roast\"", screen);
 				Assert.Contains(Soon + "Schedule: \"毎日更新\"", screen);
 				Assert.Contains(Soon + "BtnRestart/Text: \"第2章をやり直す\"", screen);

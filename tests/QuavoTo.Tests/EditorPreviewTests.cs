@@ -18,11 +18,7 @@ public class EditorPreviewTests
 	// The managers (boot view) and GameScene, as an editor build holds them: no LoginScene, so nothing signs in.
 	internal static string Boot()
 	{
-		var dir = Path.Combine(Path.GetTempPath(), "QuavoTo.Tests.Preview");
-		if (Directory.Exists(dir)) Directory.Delete(dir, true);
-		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(dir, "persistent"));
-		Environment.SetEnvironmentVariable("UNITY_TEMPORARY_CACHE_PATH", Path.Combine(dir, "cache"));
-		Host.Reset();
+		var dir = SaveTests.UseFolder();
 		foreach (var name in new[] { "Boot", "GameScene" })
 		{
 			var scene = name;

@@ -8,7 +8,6 @@ using GameServer;
 using MsgPack;
 using MsgPack.Serialization;
 using QuavoTo;
-using UnityEngine;
 using Xunit;
 
 // J3 home, J4 drama page, J5 episode page (MainScene), driven through the player.
@@ -17,15 +16,12 @@ public class HomeTests
 	const string Main = "Canvas/Windows/MainPage(Clone)/", Drama = "Canvas/Windows/DramaPage(Clone)/", Episode = "Canvas/Windows/EpisodePage(Clone)/";
 	const string Product = Drama + "Content/ProductDetailItem(Clone)/", Detail = Episode + "Content/EpisodeDetailItem(Clone)/";
 
-	// A first start whose tutorial starts the prologue, read on for `taps` lines (the server then keeps a save,
-	// so the next start opens MainScene). Returns the game's folder.
+	// A first start whose tutorial starts the prologue (named Ann), read on for `taps` lines (the server then keeps
+	// a save, so the next start opens MainScene). Returns the game's folder.
 	internal static string Played(Server server, int taps = 0)
 	{
-		using (var game = StartTests.FirstStart(server))
+		using (var game = PlayTests.Named(server))
 		{
-			Assert.Contains("NameInputUI(Clone)", game.Send("tap TutorialThumbnailItem(Clone)"));
-			game.Send("type m_inputField Ann");
-			Assert.Contains(" Rain taps on the window", game.Send("tap m_okButton"));
 			for (int i = 0; i < taps; i++) game.Send("tap");
 			return game.Folder;
 		}
@@ -60,9 +56,7 @@ public class HomeTests
 	// The slot-1 save of an episode of drama 1 as the game wrote it.
 	static UserSaveData Save(string folder, int episode)
 	{
-		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(folder, "persistent"));
-		Host.Reset();
-		var io = new GameObject("io").AddComponent<FileIOManager>();
+		var io = SaveTests.NewIO(folder);
 		var save = new UserSaveData(FileUtil.CombinePath(FileIOManager.PersistentDataPath, "data", "ep", "1", episode.ToString(), "1"));
 		return io.ReadBinary(save) ? save : null;
 	}

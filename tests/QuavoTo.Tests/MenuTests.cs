@@ -59,12 +59,9 @@ public class MenuTests
 	// `play`, its prologue started and the name given. Device lines (URLs, clipboard) go to the returned writer.
 	static StringWriter InProcess(Server server, bool play, bool debug = false)
 	{
-		var dir = GameProcess.NewFolder();
-		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(dir, "persistent"));
-		Environment.SetEnvironmentVariable("UNITY_TEMPORARY_CACHE_PATH", Path.Combine(dir, "cache"));
+		SaveTests.UseFolder(GameProcess.NewFolder());
 		Environment.SetEnvironmentVariable("QUAVOTO_SERVER_URL", "http://localhost:" + server.Port + "/");
 		Environment.SetEnvironmentVariable("UNITY_DEBUG_BUILD", debug ? "1" : null);
-		Host.Reset();
 		var output = new StringWriter();
 		Host.Output = output;
 		Scenes.Register();

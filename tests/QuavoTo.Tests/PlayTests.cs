@@ -14,7 +14,7 @@ public class PlayTests
 	const string Message = "Canvas/Modals/ModalMessage(Clone)/message: ";
 
 	// A first start (日本語) whose tutorial starts the prologue; the name given, its first line shows.
-	static GameProcess Named(Server server, string name = "Ann")
+	internal static GameProcess Named(Server server, string name = "Ann")
 	{
 		var game = StartTests.FirstStart(server);
 		Assert.Contains("NameInputUI(Clone)/m_inputField", game.Send("tap TutorialThumbnailItem(Clone)"));
@@ -60,7 +60,8 @@ public class PlayTests
 				Assert.Contains("Stage/chara/Mina/normal", screen);
 				Assert.DoesNotContain("NameInputUI", screen);
 
-				Assert.Contains("ModalChapterEnd(Clone)", game.Send("tap BtnFastForward"));
+				game.Send("tap BtnFastForward");
+				Assert.Contains("ModalChapterEnd(Clone)", game.Send("tap BtnOk")); // the chapter bonus
 				game.Send("tap BtnContinue");
 				Assert.Contains(Line + "\" You came back, Ann!\"", game.Send("tap ModalAd(Clone)/Window/BtnClose"));
 				game.Send("tap");
@@ -93,7 +94,8 @@ public class PlayTests
 				Assert.Contains(Line + "\" You step outside. The night is cold.\"", screen);
 				Assert.Contains("Stage/bg/street: [image bg_street]", screen);
 				game.Send("tap");
-				screen = game.Send("tap");
+				game.Send("tap");
+				screen = game.Send("tap BtnOk");
 				Assert.Contains("ModalChapterEnd(Clone)/ShopHeader(Clone)/HeaderRubyItem(Clone)/NumText: \"9\"", screen);
 			}
 		}
@@ -136,9 +138,7 @@ public class PlayTests
 				Assert.Contains(Line + "\" I'm Mina. And you are Bea, right? It says so on your umbrella.\"", game.Send("tap m_okButton"));
 				folder = game.Folder;
 			}
-			Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(folder, "persistent"));
-			Host.Reset();
-			var io = new GameObject("io").AddComponent<FileIOManager>();
+			var io = SaveTests.NewIO(folder);
 			var drama = new UserDramaSaveData(FileUtil.CombinePath(FileIOManager.PersistentDataPath, "data", "dm", "1"));
 			Assert.True(io.ReadBinary(drama));
 			Assert.Equal("Bea", drama.NickName);
@@ -191,11 +191,10 @@ public class PlayTests
 				Assert.Contains(line, game.Send("tap ModalAd(Clone)/Window/BtnClose"));
 				var rows = game.Send("tap BtnStory").Split('\n').Where(l => l.StartsWith(Log)).ToList();
 				Assert.True(rows.Count > 2 && rows[0] == Log + Rain && rows.Distinct().Count() == rows.Count, string.Join("\n", rows));
-				game.Send("tap BtnClose");
+				Assert.DoesNotContain("GameHistoryUI", game.Send("tap")); // its backdrop takes a bare tap
 
-				screen = game.Send("tap BtnFastForward");
-				Assert.Contains(Line + "\" You warm your hands on the cup.\"", screen);
-				Assert.Contains("Canvas/Modals/ModalChapterEnd(Clone)", screen);
+				Assert.Contains(Line + "\" You warm your hands on the cup.\"", game.Send("tap BtnFastForward"));
+				Assert.Contains("Canvas/Modals/ModalChapterEnd(Clone)", game.Send("tap BtnOk"));
 			}
 		}
 		finally { server.Stop(); }

@@ -7,14 +7,24 @@ using Xunit;
 
 public class SaveTests
 {
-	// Application paths in a fresh temp folder, a clean host and a FileIOManager in the scene
-	internal static FileIOManager NewIO()
+	// Application paths in dir (a game's folder; by default a fresh temp folder) and a clean host.
+	internal static string UseFolder(string dir = null)
 	{
-		var dir = Path.Combine(Path.GetTempPath(), "QuavoTo.Tests");
-		if (Directory.Exists(dir)) Directory.Delete(dir, true);
+		if (dir == null)
+		{
+			dir = Path.Combine(Path.GetTempPath(), "QuavoTo.Tests");
+			if (Directory.Exists(dir)) Directory.Delete(dir, true);
+		}
 		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(dir, "persistent"));
 		Environment.SetEnvironmentVariable("UNITY_TEMPORARY_CACHE_PATH", Path.Combine(dir, "cache"));
 		Host.Reset();
+		return dir;
+	}
+
+	// The same and a FileIOManager in the scene (to read what a game wrote in its folder).
+	internal static FileIOManager NewIO(string dir = null)
+	{
+		UseFolder(dir);
 		new GameObject("io").AddComponent<FileIOManager>();
 		return FileIOManager.Instance;
 	}

@@ -1,13 +1,8 @@
 using System;
 using System.Diagnostics;
-using System.IO;
 using System.Linq;
-using System.Net.Http;
-using System.Net.Http.Headers;
 using System.Text.RegularExpressions;
 using GameServer;
-using MsgPack;
-using MsgPack.Serialization;
 using QuavoTo;
 using UnityEngine;
 using Xunit;
@@ -17,35 +12,6 @@ public class ShopTests
 {
 	const string Shop = "Canvas/Modals/ModalShop(Clone)/", Message = "Canvas/Modals/ModalMessage(Clone)/message: ";
 
-	// A first start (日本語) whose tutorial starts the prologue: the server keeps a save, the next start opens MainScene.
-	static string Played(Server server)
-	{
-		using (var game = StartTests.FirstStart(server))
-		{
-			Assert.Contains("Canvas/TapArea", game.Send("tap TutorialThumbnailItem(Clone)"));
-			return game.Folder;
-		}
-	}
-
-	// Asks the server as the game's user (its uuid is in the game's PlayerPrefs): [code, params...].
-	static void Ask(Server server, string folder, params MessagePackObject[] request)
-	{
-		var uuid = Regex.Match(File.ReadAllText(Path.Combine(folder, "persistent", "PlayerPrefs.json")), "\"uuid\":\"s:(\\w+)\"").Groups[1].Value;
-		var pack = MessagePackSerializer.Get<MessagePackObject>();
-		using (var http = new HttpClient { BaseAddress = new Uri("http://localhost:" + server.Port + "/") })
-		{
-			Func<string, MessagePackObject[], byte[]> post = (path, body) =>
-			{
-				var reply = http.PostAsync(path, new ByteArrayContent(pack.PackSingleObject(new MessagePackObject(body)))).Result;
-				Assert.True(reply.IsSuccessStatusCode, reply.Content.ReadAsStringAsync().Result);
-				return reply.Content.ReadAsByteArrayAsync().Result;
-			};
-			var token = Unpacking.UnpackObject(post("oauth", new MessagePackObject[] { uuid })).Value.AsDictionary()["token"].AsString();
-			http.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", token);
-			post("api", request);
-		}
-	}
-
 	// The header opens the shop on its ruby tab (the deal first); a store purchase answers unpaid; the offer wall has
 	// nothing; the points tab exchanges points: refused by the server (the points went elsewhere), done, then short.
 	[Fact]
@@ -54,7 +20,7 @@ public class ShopTests
 		var server = StartTests.StartServer();
 		try
 		{
-			var folder = Played(server);
+			var folder = HomeTests.Played(server);
 			using (var game = new GameProcess(server.Port, folder))
 			{
 				var screen = game.Send("tap HeaderRubyItem(Clone)/BtnOpenShop");
@@ -76,7 +42,7 @@ public class ShopTests
 				Assert.Contains(Shop + "DealWrap/ShopDealTicketItem(Clone)/DealTitle: \"Ticket x3\"", screen);
 				Assert.Equal(2, Regex.Matches(screen, "Content/ShopTicketItem\\(Clone\\): \\[button\\]").Count);
 
-				Ask(server, folder, "060004", 2); // 50 points for a ticket, elsewhere: the server has 70 left
+				HomeTests.Ask(server, folder, "060004", 2); // 50 points for a ticket, elsewhere: the server has 70 left
 				screen = game.Send("tap coinsToggle");
 				Assert.Contains(Shop + "DealWrap/ShopDealPointItem(Clone)/PointsText: \"120\"", screen);
 				Assert.Contains(Shop + "Content/ExchangeRubyItem(Clone)/AssetNumText: \"100 pt\"", screen);
@@ -100,18 +66,17 @@ public class ShopTests
 	// The analytics queue in the game's folder (usr/analytics) as the game left it.
 	static AnalyticsDataBase[] Queue(string folder)
 	{
-		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(folder, "persistent"));
-		Host.Reset();
-		var io = new GameObject("io").AddComponent<FileIOManager>();
+		var io = SaveTests.NewIO(folder);
 		var data = new AnalyticsData();
 		Assert.True(io.ReadBinary(FileUtil.CombinePath(FileIOManager.PersistentDataPath, "usr", "analytics"), data.Read));
 		return data.Items.ToArray();
 	}
 
 	// Login bonus (ModalRubyPrize on the way home); with no ticket the refill counts down (header, a local notification);
-	// the daily chapter's end asks rubies to read ahead: without a ticket ModalNotEnoughTicket (its countdown) leads to
-	// the shop's ticket tab; once the ticket is refilled (the client asks when the time is up: a new notification) the
-	// short rubies give ModalNotEnoughRuby, which leads to the ruby tab.
+	// the daily chapter's first end shows the chapter bonus (ModalRubyPrize), whose OK gives back the modal asking
+	// rubies to read ahead: without a ticket ModalNotEnoughTicket (its countdown) leads to the shop's ticket tab; once
+	// the ticket is refilled (the client asks when the time is up: a new notification) the short rubies give
+	// ModalNotEnoughRuby, which leads to the ruby tab.
 	[Fact]
 	public void NotEnoughTicketOrRubyLeadToTheShopAndTheTicketRefills()
 	{
@@ -121,19 +86,16 @@ public class ShopTests
 		try
 		{
 			string folder, screen;
-			using (var game = StartTests.FirstStart(server))
+			using (var game = PlayTests.Named(server))
 			{
-				game.Send("tap TutorialThumbnailItem(Clone)");
-				game.Send("type m_inputField Ann");
-				game.Send("tap m_okButton");
 				screen = game.Send("tap BtnHome");
 				Assert.Contains("Canvas/Modals/ModalRubyPrize(Clone)/Title: \"ログインボーナス\"", screen);
 				Assert.Contains("ModalRubyPrize(Clone)/Message: \"ログインボーナス！プレゼントBOXにルビーをとどけたよ！\"", screen);
 				Assert.DoesNotContain("ModalRubyPrize", game.Send("tap BtnOk"));
 				folder = game.Folder;
 			}
-			Ask(server, folder, "080002", 1, 2); // 10 of 11 rubies
-			Ask(server, folder, "080002", 2, 5); // every ticket
+			HomeTests.Ask(server, folder, "080002", 1, 2); // 10 of 11 rubies
+			HomeTests.Ask(server, folder, "080002", 2, 5); // every ticket
 			var refill = Stopwatch.StartNew();
 			using (var game = new GameProcess(server.Port, folder))
 			{
@@ -143,7 +105,10 @@ public class ShopTests
 				game.Send("tap DramaHorizontalGroupItem(Clone)");
 				game.Send("tap StartButton");
 				game.Send("tap ModalAd(Clone)/Window/BtnClose");
-				Assert.Contains("ModalAheadRead(Clone)/Ruby: \"3\"", game.Send("tap"));
+				screen = game.Send("tap");
+				Assert.Contains("ModalRubyPrize(Clone)/Message: \"章クリア！プレゼントBOXにルビーをとどけたよ！\"", screen);
+				Assert.DoesNotContain("ModalAheadRead", screen);
+				Assert.Contains("ModalAheadRead(Clone)/Ruby: \"3\"", game.Send("tap BtnOk"));
 				screen = game.Send("tap BtnReadAhead");
 				Assert.Matches("ModalNotEnoughTicket\\(Clone\\)/CoolDownObj/CoolDownTime: \"00:00:[01]\\d\"", screen);
 				Assert.Contains("ModalNotEnoughTicket(Clone)/ShopHeader(Clone)/HeaderRubyItem(Clone)/NumText: \"2\"", screen); // + chapter bonus
@@ -180,19 +145,19 @@ public class ShopTests
 		int port = server.Port;
 		try
 		{
-			var folder = Played(server);
+			var folder = HomeTests.Played(server);
 			using (var game = new GameProcess(port, folder))
 			{
 				game.Send("tap DramaHorizontalGroupItem(Clone)");
 				var screen = game.Send("tap StartButton");
 				Assert.Contains("Canvas/Modals/ModalAd(Clone)/Window/AdImage: [image", screen);
-				Assert.DoesNotContain("NameInputUI", screen);
+				Assert.DoesNotContain("Morning, Ann", screen);
 				server.Stop();
 				Assert.StartsWith("OpenURL https://ads.example/quavoto/start\n", game.Send("tap ModalAd(Clone)/Window/BtnLink"));
 				Assert.StartsWith("OpenURL https://ads.example/quavoto/start\n", game.Send("tap ModalAd(Clone)/Window/BtnLink"));
 				screen = game.Send("tap ModalAd(Clone)/Window/BtnClose");
 				Assert.DoesNotContain("ModalAd", screen);
-				Assert.Contains("NameInputUI(Clone)/m_inputField", screen);
+				Assert.Contains(" Morning, Ann! Want to taste the new roast?\"", screen);
 			}
 			var kept = Queue(folder).Cast<MetricsAnalyticsData>().Select(m => m.key + " " + m.value);
 			Assert.Equal(new[] { "ad com.quavoto.sample;jump;start" }, kept);
