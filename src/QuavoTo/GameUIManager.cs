@@ -259,19 +259,7 @@ namespace QuavoTo
 
 		public void ShowMessageModal(string message, string title = "", Action cbOk = null, Action cbCancel = null, bool hideOtherModals = true)
 		{
-			Message(message, title, cbOk, cbCancel, hideOtherModals);
-		}
-
-		GNUIBase Message(string message, string title, Action cbOk, Action cbCancel, bool hideOtherModals)
-		{
-			var param = new Dictionary<string, object>
-			{
-				{ "message", message },
-				{ "title", title },
-				{ "cbOk", cbOk },
-				{ "cbCancel", cbCancel },
-			};
-			return ShowModal<ModalMessage>(ModalName.MODAL_MESSAGE, param, null, hideOtherModals);
+			m_Modals.ShowMessage(m_ModalWrap, message, title, cbOk, cbCancel, hideOtherModals);
 		}
 
 		/// <summary>
@@ -309,7 +297,7 @@ namespace QuavoTo
 						{
 							if (string.IsNullOrEmpty(name))
 							{
-								message = Instance.Message(master.I18N("INVALID_NICKNAME"), string.Empty, null, null, true);
+								message = Instance.m_Modals.ShowMessage(Instance.m_ModalWrap, master.I18N("INVALID_NICKNAME"), string.Empty, null, null, true);
 							}
 							else
 							{

@@ -36,6 +36,21 @@ namespace QuavoTo
 			return modal;
 		}
 
+		/// <summary>
+		/// ModalMessage: message, title, OK (cbOk) and cancel (cbCancel)
+		/// </summary>
+		public GNUIBase ShowMessage(Transform wrap, string message, string title, Action cbOk, Action cbCancel, bool hideOtherModals)
+		{
+			var param = new Dictionary<string, object>
+			{
+				{ "message", message },
+				{ "title", title },
+				{ "cbOk", cbOk },
+				{ "cbCancel", cbCancel },
+			};
+			return Show<ModalMessage>(ModalName.MODAL_MESSAGE, wrap, param, null, hideOtherModals);
+		}
+
 		public void Show(GNUIBase modal, IDictionary<string, object> param = null, Action<IDictionary<string, object>> cb = null, bool hideOtherModals = true)
 		{
 			if (hideOtherModals)

@@ -177,14 +177,7 @@ namespace QuavoTo
 
 		public void ShowMessageModal(string message, string title = "", Action cbOk = null, Action cbCancel = null, bool hideOtherModals = true)
 		{
-			var param = new Dictionary<string, object>
-			{
-				{ "message", message },
-				{ "title", title },
-				{ "cbOk", cbOk },
-				{ "cbCancel", cbCancel },
-			};
-			ShowModal<ModalMessage>(ModalName.MODAL_MESSAGE, param, null, hideOtherModals);
+			m_Modals.ShowMessage(m_ModalObj, message, title, cbOk, cbCancel, hideOtherModals);
 		}
 
 		/// <summary>

@@ -16,10 +16,7 @@ public class ChapterEndTests
 		var game = new GameProcess(server.Port, folder, IndividualTests.SingleDramaBuild(folder));
 		game.Send("pick m_dropdown 1");
 		game.Send("tap BtnSelect");
-		game.Send("tap TutorialThumbnailItem(Clone)");
-		game.Send("type m_inputField Ann");
-		Assert.Contains(Line + "\" Rain taps on the window of a small café.\"", game.Send("tap m_okButton"));
-		return game;
+		return PlayTests.Named(game);
 	}
 
 	// Taps the screen (the story goes on) until it shows `what`.

@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.IO;
 using QuavoTo;
@@ -155,20 +154,9 @@ public class IndividualTests
 	public void LanguageDialogClosesOrSwitchesTheLanguage()
 	{
 		var server = StartTests.StartServer();
-		var folder = GameProcess.NewFolder();
-		var keys = new[] { "QUAVOTO_SERVER_URL", "UNITY_PERSISTENT_DATA_PATH", "UNITY_TEMPORARY_CACHE_PATH" };
-		var before = Array.ConvertAll(keys, Environment.GetEnvironmentVariable);
 		try
 		{
-			Environment.SetEnvironmentVariable(keys[0], "http://localhost:" + server.Port + "/");
-			Environment.SetEnvironmentVariable(keys[1], Path.Combine(folder, "persistent"));
-			Environment.SetEnvironmentVariable(keys[2], Path.Combine(folder, "cache"));
-			Host.Reset();
-			Scenes.Register();
-			Scenes.LoadBoot();
-			Host.RunUntilIdle();
-			Player.Pick("m_dropdown", 1);
-			Player.Tap("BtnSelect");
+			MenuTests.InProcess(server, false, language: 1);
 			Assert.Contains("TutorialThumbnailItem(Clone)/Title", Player.Screen());
 
 			bool closed = false;
@@ -184,16 +172,11 @@ public class IndividualTests
 			Player.Pick("ModalLanguage(Clone)/LangList", 0);
 			Player.Tap("ModalLanguage(Clone)/BtnSelect");
 			Assert.Equal(1, UserDataManager.Instance.UserStatus.LanguageId);
-			Assert.True(File.Exists(Path.Combine(folder, "cache", "ms", "lang", "1")));
+			Assert.True(File.Exists(Path.Combine(Application.temporaryCachePath, "ms", "lang", "1")));
 			var screen = Player.Screen();
 			Assert.Contains("TutorialThumbnailItem(Clone)/Title", screen);
 			Assert.DoesNotContain("ModalLanguage", screen);
 		}
-		finally
-		{
-			Host.Reset();
-			for (int i = 0; i < keys.Length; i++) Environment.SetEnvironmentVariable(keys[i], before[i]);
-			server.Stop();
-		}
+		finally { MenuTests.EndInProcess(); server.Stop(); }
 	}
 }

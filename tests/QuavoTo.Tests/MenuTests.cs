@@ -24,10 +24,7 @@ public class MenuTests
 	{
 		var game = new GameProcess(server.Port, null, env);
 		Assert.Contains("TutorialThumbnailItem(Clone)", game.Send("tap BtnSelect"));
-		Assert.Contains("NameInputUI(Clone)", game.Send("tap TutorialThumbnailItem(Clone)"));
-		game.Send("type m_inputField Ann");
-		Assert.Contains(" Rain taps on the window", game.Send("tap m_okButton"));
-		return game;
+		return PlayTests.Named(game);
 	}
 
 	// The next start of a played game: MainScene.
@@ -55,9 +52,10 @@ public class MenuTests
 			.Select(k => k.AsDictionary()).Where(k => k["code"] == code).Select(k => k["params"].AsList()[0]).ToList();
 	}
 
-	// The game in this process as the example starts it: a first start (English) up to the tutorial; with
-	// `play`, its prologue started and the name given. Device lines (URLs, clipboard) go to the returned writer.
-	static StringWriter InProcess(Server server, bool play, bool debug = false)
+	// The game in this process as the example starts it: a first start (English, or the language list's row
+	// `language`) up to the tutorial; with `play`, its prologue started and the name given. Device lines (URLs,
+	// clipboard) go to the returned writer.
+	internal static StringWriter InProcess(Server server, bool play, bool debug = false, int language = 0)
 	{
 		SaveTests.UseFolder(GameProcess.NewFolder());
 		Environment.SetEnvironmentVariable("QUAVOTO_SERVER_URL", "http://localhost:" + server.Port + "/");
@@ -67,7 +65,7 @@ public class MenuTests
 		Scenes.Register();
 		Scenes.LoadBoot();
 		Host.RunUntilIdle();
-		Player.Pick("m_dropdown", 0);
+		Player.Pick("m_dropdown", language);
 		Player.Tap("BtnSelect");
 		if (play)
 		{
@@ -78,7 +76,7 @@ public class MenuTests
 		return output;
 	}
 
-	static void EndInProcess()
+	internal static void EndInProcess()
 	{
 		Host.Reset();
 		Host.Output = null;
@@ -86,7 +84,7 @@ public class MenuTests
 			Environment.SetEnvironmentVariable(name, null);
 	}
 
-	// J9: the menu's rows; the shop on its ruby tab; user settings: the ID, a name change (an empty one refused) that
+	// J9: the menu's rows; the shop on its ruby tab; user settings: the ID, a name change (an empty one: PlayTests) that
 	// the shown line follows, the language list, back; game settings saved on close; backlog; links; auto play; and
 	// the episode reset (confirmed) back at its first line. Closing the menu shows the "menu" ad.
 	[Fact]
@@ -111,10 +109,6 @@ public class MenuTests
 				var id = Regex.Match(screen, "TextPro: \"ID : (U\\d+)\"").Groups[1].Value;
 				Assert.Equal(new[] { "ID : " + id, "Name", "Language", "Back" }, Texts(screen, Menu + "Options/OptBtn(Clone)/TextPro"));
 				Assert.Contains("m_inputField: [input \"Ann\"]", game.Send("tap OptBtn(Clone)#2"));
-				game.Send("type m_inputField ");
-				Assert.Contains("ModalMessage(Clone)/message: \"Please enter a name.\"", game.Send("tap m_okButton"));
-				game.Send("tap ModalMessage(Clone)/ok");
-				game.Send("tap OptBtn(Clone)#2");
 				game.Send("type m_inputField Bea");
 				Assert.Contains("And you are Bea,", game.Send("tap m_okButton"));
 				Assert.Contains("ModalList(Clone)/m_message: \"Choose your language\"", game.Send("tap OptBtn(Clone)#3"));

@@ -16,7 +16,12 @@ public class PlayTests
 	// A first start (日本語) whose tutorial starts the prologue; the name given, its first line shows.
 	internal static GameProcess Named(Server server, string name = "Ann")
 	{
-		var game = StartTests.FirstStart(server);
+		return Named(StartTests.FirstStart(server), name);
+	}
+
+	// A game at its tutorial: the prologue started, the name given, its first line shown.
+	internal static GameProcess Named(GameProcess game, string name = "Ann")
+	{
 		Assert.Contains("NameInputUI(Clone)/m_inputField", game.Send("tap TutorialThumbnailItem(Clone)"));
 		game.Send("type m_inputField " + name);
 		Assert.Contains(Line + "\" Rain taps on the window of a small café.\"", game.Send("tap m_okButton"));

@@ -17,11 +17,8 @@ namespace UnityEngine
 
 		public void StopCoroutine(Coroutine routine) { Scheduler.Stop(this, routine, null); }
 		public void StopCoroutine(IEnumerator routine) { Scheduler.Stop(this, null, routine); }
-		public void StopAllCoroutines() { Scheduler.StopAll(this); }
 
 		public void Invoke(string methodName, float time) { Scheduler.AddInvoke(this, methodName, time); }
-		public void CancelInvoke() { Scheduler.CancelInvoke(this, null); }
 		public void CancelInvoke(string methodName) { Scheduler.CancelInvoke(this, methodName); }
-		public bool IsInvoking(string methodName) { return Scheduler.IsInvoking(this, methodName); }
 	}
 }

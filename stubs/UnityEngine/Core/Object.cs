@@ -1,7 +1,5 @@
 // Stands in for UnityEngine.Object: name, destroy, instantiate, find, and "destroyed equals null".
 using System;
-using System.Collections.Generic;
-using System.Linq;
 
 namespace UnityEngine
 {
@@ -48,21 +46,18 @@ namespace UnityEngine
 			return clone;
 		}
 
-		public static Object FindObjectOfType(Type type) { return FindObjectsOfType(type).FirstOrDefault(); }
 		public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
-		public static T[] FindObjectsOfType<T>() where T : Object { return FindObjectsOfType(typeof(T)).Cast<T>().ToArray(); }
 
-		public static Object[] FindObjectsOfType(Type type)
+		public static Object FindObjectOfType(Type type)
 		{
-			var found = new List<Object>();
 			foreach (var go in Engine.objects.ToArray())
 			{
 				if (!go || !go.activeInHierarchy) continue;
-				if (type.IsInstanceOfType(go)) found.Add(go);
+				if (type.IsInstanceOfType(go)) return go;
 				foreach (var c in go.components)
-					if (type.IsInstanceOfType(c) && c) found.Add(c);
+					if (type.IsInstanceOfType(c) && c) return c;
 			}
-			return found.ToArray();
+			return null;
 		}
 	}
 }

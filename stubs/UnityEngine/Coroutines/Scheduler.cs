@@ -119,11 +119,6 @@ namespace UnityEngine
 			invokes.RemoveAll(i => ReferenceEquals(i.owner, owner) && (name == null || i.method.Name == name));
 		}
 
-		internal static bool IsInvoking(MonoBehaviour owner, string name)
-		{
-			return invokes.Any(i => ReferenceEquals(i.owner, owner) && i.method.Name == name);
-		}
-
 		internal static void RunInvokes()
 		{
 			foreach (var inv in invokes.Where(i => i.due <= Time.time + 1e-5f).ToList())

@@ -16,19 +16,15 @@ namespace UnityEngine.Networking
 		readonly List<KeyValuePair<string, string>> headers = new List<KeyValuePair<string, string>>();
 		CancellationTokenSource cancel;
 		UnityWebRequestAsyncOperation operation;
-		bool aborted;
 
 		public string url { get; set; }
 		public string method { get; set; }
-		public int timeout { get; set; }
 		public UploadHandler uploadHandler { get; set; }
 		public DownloadHandler downloadHandler { get; set; }
 		public long responseCode { get; private set; }
 		public string error { get; private set; }
 		public Result result { get; private set; }
 		public bool isDone { get { return result != Result.InProgress; } }
-		public bool isNetworkError { get { return result == Result.ConnectionError; } }
-		public bool isHttpError { get { return result == Result.ProtocolError; } }
 
 		public UnityWebRequest(string url, string method)
 		{
@@ -59,8 +55,8 @@ namespace UnityEngine.Networking
 		public UnityWebRequestAsyncOperation SendWebRequest()
 		{
 			if (operation != null) throw new InvalidOperationException("UnityWebRequest has already been sent; its field cannot be altered");
-			operation = new UnityWebRequestAsyncOperation(this);
-			cancel = timeout > 0 ? new CancellationTokenSource(TimeSpan.FromSeconds(timeout)) : new CancellationTokenSource();
+			operation = new UnityWebRequestAsyncOperation();
+			cancel = new CancellationTokenSource();
 			HttpRequestMessage message;
 			try { message = BuildMessage(); }
 			catch (Exception e) { Finish(0, null, Result.ConnectionError, e.Message); return operation; }
@@ -101,7 +97,7 @@ namespace UnityEngine.Networking
 					if (code >= 400) { res = Result.ProtocolError; err = "HTTP/1.1 " + code + " " + reply.ReasonPhrase; }
 				}
 			}
-			catch (OperationCanceledException) { res = Result.ConnectionError; err = aborted ? "Request aborted" : "Request timeout"; }
+			catch (OperationCanceledException) { res = Result.ConnectionError; err = "Request aborted"; }
 			catch (Exception) { res = Result.ConnectionError; err = "Cannot connect to destination host"; }
 			finally { message.Dispose(); }
 			Host.Post(() => Finish(code, body, res, err));
@@ -125,7 +121,6 @@ namespace UnityEngine.Networking
 		public void Abort()
 		{
 			if (operation == null || isDone) return;
-			aborted = true;
 			cancel.Cancel();
 		}
 

@@ -3,8 +3,6 @@ namespace UnityEngine.Networking
 {
 	public class UnityWebRequestAsyncOperation : AsyncOperation
 	{
-		public UnityWebRequest webRequest { get; private set; }
-
-		internal UnityWebRequestAsyncOperation(UnityWebRequest request) { webRequest = request; }
+		internal UnityWebRequestAsyncOperation() { }
 	}
 }

@@ -5,16 +5,13 @@ namespace UnityEngine
 	{
 		public static float time { get; private set; }
 		public static float deltaTime { get; private set; } = 1f / 60f;
-		public static float unscaledDeltaTime { get; private set; } = 1f / 60f;
 		public static float realtimeSinceStartup { get; private set; }
 		public static int frameCount { get; private set; }
-		public static float timeScale { get; set; } = 1f;
 
 		internal static void Advance(float dt)
 		{
 			frameCount++;
-			unscaledDeltaTime = dt;
-			deltaTime = dt * timeScale;
+			deltaTime = dt;
 			time += deltaTime;
 			realtimeSinceStartup += dt;
 		}
@@ -23,8 +20,7 @@ namespace UnityEngine
 		{
 			time = realtimeSinceStartup = 0f;
 			frameCount = 0;
-			timeScale = 1f;
-			deltaTime = unscaledDeltaTime = 1f / 60f;
+			deltaTime = 1f / 60f;
 		}
 	}
 }

@@ -131,7 +131,7 @@ namespace UnityEngine
 		public static void Type(string name, string text)
 		{
 			var field = Control<InputField>(name);
-			Guard(() => { field.text = text; field.Submit(); });
+			Guard(() => field.text = text);
 			Host.RunUntilIdle();
 		}
 

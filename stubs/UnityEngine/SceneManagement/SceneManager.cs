@@ -20,7 +20,6 @@ namespace UnityEngine.SceneManagement
 
 		public static int sceneCount { get { return loaded.Count; } }
 		public static Scene GetSceneAt(int index) { return new Scene(loaded[index]); }
-		public static Scene GetActiveScene() { return new Scene(active); }
 		public static Scene GetSceneByName(string name) { return new Scene(loaded.FirstOrDefault(s => s.name == name)); }
 
 		public static bool SetActiveScene(Scene scene)

@@ -1,4 +1,4 @@
-// Stands in for UnityEngine.SocialPlatforms.Impl.LocalUser: sign-in answers false (not signed in) on a later frame; id and userName stay empty.
+// Stands in for UnityEngine.SocialPlatforms.Impl.LocalUser: sign-in answers false (not signed in) on a later frame; the id stays empty.
 using System;
 
 namespace UnityEngine.SocialPlatforms.Impl
@@ -6,8 +6,6 @@ namespace UnityEngine.SocialPlatforms.Impl
 	public class LocalUser
 	{
 		public string id { get { return ""; } }
-		public string userName { get { return ""; } }
-		public bool authenticated { get { return false; } }
 
 		public void Authenticate(Action<bool> callback)
 		{

@@ -1,4 +1,4 @@
-// Stands in for UnityEngine.UI.InputField: text raises onValueChanged when it changes, onEndEdit when the player submits it.
+// Stands in for UnityEngine.UI.InputField: text raises onValueChanged when it changes.
 using UnityEngine.Events;
 
 namespace UnityEngine.UI
@@ -9,10 +9,8 @@ namespace UnityEngine.UI
 		[SerializeField] Text m_TextComponent;
 		[SerializeField] Graphic m_Placeholder;
 		[SerializeField] UnityEvent<string> m_OnValueChanged = new UnityEvent<string>();
-		[SerializeField] UnityEvent<string> m_OnEndEdit = new UnityEvent<string>();
 
 		public UnityEvent<string> onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
-		public UnityEvent<string> onEndEdit { get { return m_OnEndEdit; } set { m_OnEndEdit = value; } }
 		public Text textComponent { get { return m_TextComponent; } set { m_TextComponent = value; Show(); } }
 		public Graphic placeholder { get { return m_Placeholder; } set { m_Placeholder = value; Show(); } }
 
@@ -41,7 +39,5 @@ namespace UnityEngine.UI
 			base.OnEnable();
 			Show();
 		}
-
-		internal void Submit() { m_OnEndEdit.Invoke(m_Text); }
 	}
 }

@@ -14,7 +14,6 @@ namespace UnityEngine.Video
 		[field: SerializeField] public VideoClip clip { get; set; }
 		[field: SerializeField] public string url { get; set; }
 		[field: SerializeField] public bool playOnAwake { get; set; } = true;
-		[field: SerializeField] public bool isLooping { get; set; }
 		public bool isPlaying { get; private set; }
 		public bool isPrepared { get; private set; }
 		[field: SerializeField] public VideoRenderMode renderMode { get; set; }
@@ -67,7 +66,6 @@ namespace UnityEngine.Video
 			Host.Output.WriteLine("video: end " + Shown);
 			isPlaying = false;
 			offset = 0;
-			if (isLooping) Play();
 			loopPointReached?.Invoke(this);
 		}
 

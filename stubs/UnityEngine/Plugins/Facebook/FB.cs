@@ -15,8 +15,6 @@ namespace Facebook.Unity
 			Host.Post(() => { IsInitialized = true; onInitComplete?.Invoke(); });
 		}
 
-		public static void ActivateApp() { Host.Output.WriteLine("facebook: activate app"); }
-
 		public static void LogInWithReadPermissions(IEnumerable<string> permissions = null, FacebookDelegate<ILoginResult> callback = null)
 		{
 			Host.Output.WriteLine("facebook: login: not logged in");
