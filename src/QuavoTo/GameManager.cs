@@ -401,6 +401,7 @@ namespace QuavoTo
                 SetAutoSpeed(UserDataManager.Instance.UserLocal.AutoDialogSpeed);
 
                 // Initialize BGM,Voice,SE Volume
+                AudioManager.SetVolume(AudioGroup.GroupType.Master, UserDataManager.Instance.UserLocal.MainVolume);
                 AudioManager.SetVolume(AudioGroup.GroupType.BGM,  UserDataManager.Instance.UserLocal.BGMVolume);
                 AudioManager.SetVolume(AudioGroup.GroupType.VOICE, UserDataManager.Instance.UserLocal.VoiceVolume);
                 AudioManager.SetVolume(AudioGroup.GroupType.SFX,   UserDataManager.Instance.UserLocal.SFXVolume);
@@ -1162,7 +1163,7 @@ namespace QuavoTo
 
             MasterDataManager.Instance.PutTopToQuavoTo(LoadedSaveData.DramaId);
 
-            GlobalSceneManager.LoadMainScene(() => {});
+            AppManager.Instance.OpenFirstScene();
         }
 
         public void InitAllGameObjects()

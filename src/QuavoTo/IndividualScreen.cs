@@ -436,6 +436,11 @@ namespace QuavoTo
             Application.OpenURL(url);
         }
 
+        private void Language()
+        {
+            ModalLanguageIndividual.Show();
+        }
+
         public void UserSettings()
         {
             UIManager.OpenInputNickName(true);

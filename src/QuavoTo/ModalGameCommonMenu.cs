@@ -154,6 +154,10 @@ namespace QuavoTo
 
                 DeviceUtil.OpenRecommendUrl();
             });
+            if (SingletonMonoBehaviour<DebugManager>.Instance.IsDebugBuild)
+            {
+                AddButton("Debug Options", InGameSettingsDebugUI.Show);
+            }
 
 
             AddLowerIcon("fbIco", () =>

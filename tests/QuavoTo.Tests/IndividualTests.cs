@@ -99,6 +99,7 @@ public class IndividualTests
 				Assert.Contains("context: \" Rain taps on the window of a small café.\"", game.Send("tap m_okButton"));
 				game.Send("tap");
 				Assert.Contains("context: \" I'm Mina. And you are Ren, right?", game.Send("tap"));
+				Assert.Contains(Menu + "BtnContinueGame: [button]", game.Send("tap BtnHome"));
 				NoExceptions(game);
 			}
 		}
@@ -106,9 +107,9 @@ public class IndividualTests
 	}
 
 	// New game asks first: cancel keeps the save, OK resets the episode and plays it from its start. A key skips the
-	// intro; Exit quits.
+	// intro; the language dialog closes or switches the language; Exit quits.
 	[Fact]
-	public void NewGameAsksBeforeItResetsAKeySkipsTheIntroExitQuits()
+	public void NewGameAsksBeforeItResetsAKeySkipsTheIntroLanguageSwitchesExitQuits()
 	{
 		var server = StartTests.StartServer();
 		try
@@ -137,46 +138,22 @@ public class IndividualTests
 				Assert.Contains("context: \" Rain taps on the window of a small café.\"", game.Send("tap ModalAd(Clone)/Window/BtnClose"));
 				NoExceptions(game);
 			}
+			// The settings' language dialog: close, then a pick sent and the login reloaded into the menu in that language.
 			using (var game = new GameProcess(server.Port, folder, env))
 			{
 				game.Send("key Space");
+				game.Send("tap OpenSettings");
+				Assert.Contains("ModalLanguage(Clone)/LangList: [dropdown 1 \"日本語\" of \"English\" \"日本語\"]", game.Send("tap BtnLanguage"));
+				Assert.DoesNotContain("ModalLanguage", game.Send("tap ModalLanguage(Clone)/BtnClose"));
+				game.Send("tap BtnLanguage");
+				game.Send("pick ModalLanguage(Clone)/LangList 0");
+				var screen = game.Send("tap ModalLanguage(Clone)/BtnSelect");
+				Assert.Contains(Menu + "TextSizeSetting/context: \"This is how the story text looks.\"", screen);
+				Assert.DoesNotContain("ModalLanguage", screen);
 				Assert.Contains("Quit", game.Send("tap BtnExit"));
 				NoExceptions(game);
 			}
 		}
 		finally { server.Stop(); }
-	}
-
-	// ModalLanguageIndividual.Show is a public call no screen makes: run in-process on the game as the example starts
-	// it (first start, so the tutorial's UIManager holds the dialog). Close calls back; a pick is sent and the login
-	// reloads in that language.
-	[Fact]
-	public void LanguageDialogClosesOrSwitchesTheLanguage()
-	{
-		var server = StartTests.StartServer();
-		try
-		{
-			MenuTests.InProcess(server, false, language: 1);
-			Assert.Contains("TutorialThumbnailItem(Clone)/Title", Player.Screen());
-
-			bool closed = false;
-			ModalLanguageIndividual.Show(() => closed = true);
-			Host.RunUntilIdle();
-			Assert.Contains("Canvas/Modals/ModalLanguage(Clone)/LangList: [dropdown 1 \"日本語\" of \"English\" \"日本語\"]", Player.Screen());
-			Player.Tap("ModalLanguage(Clone)/BtnClose");
-			Assert.True(closed);
-			Assert.DoesNotContain("ModalLanguage", Player.Screen());
-
-			ModalLanguageIndividual.Show();
-			Host.RunUntilIdle();
-			Player.Pick("ModalLanguage(Clone)/LangList", 0);
-			Player.Tap("ModalLanguage(Clone)/BtnSelect");
-			Assert.Equal(1, UserDataManager.Instance.UserStatus.LanguageId);
-			Assert.True(File.Exists(Path.Combine(Application.temporaryCachePath, "ms", "lang", "1")));
-			var screen = Player.Screen();
-			Assert.Contains("TutorialThumbnailItem(Clone)/Title", screen);
-			Assert.DoesNotContain("ModalLanguage", screen);
-		}
-		finally { MenuTests.EndInProcess(); server.Stop(); }
 	}
 }

@@ -93,6 +93,7 @@ public class MenuTests
 		var server = StartTests.StartServer();
 		try
 		{
+			string folder;
 			using (var game = Played(server))
 			{
 				game.Send("tap");
@@ -100,6 +101,7 @@ public class MenuTests
 				var screen = game.Send("tap BtnMenu");
 				Assert.Equal(new[] { "Reset episode", "Shop", "User settings", "Game settings", "Auto play", "Backlog", "More stories" },
 					Texts(screen, Menu + "Options/OptBtnIco(Clone)/TextPro"));
+				Assert.DoesNotContain("Debug Options", screen);
 				Assert.Equal(3, Regex.Matches(screen, "LowerOpts/OptIco\\(Clone\\): \\[button\\]").Count);
 
 				Assert.Contains("ModalShop(Clone)/NavTab/rubiesToggle: [x]", game.Send("tap OptBtnIco(Clone)#2"));
@@ -148,6 +150,16 @@ public class MenuTests
 				Assert.DoesNotContain("Rain taps", screen);
 
 				Assert.DoesNotContain("Exception", game.Errors);
+				folder = game.Folder;
+			}
+			// A later start plays at the main volume saved.
+			using (var game = new GameProcess(server.Port, folder))
+			{
+				game.Send("tap DramaHorizontalGroupItem(Clone)#1");
+				game.Send("tap StartButton");
+				game.Send("tap ModalAd(Clone)/Window/BtnClose");
+				game.Send("tap BtnMenu");
+				Assert.Contains("ModalGameSettingUI(Clone)/MainVolume: [slider 0.5]", game.Send("tap OptBtnIco(Clone)#4"));
 			}
 		}
 		finally { server.Stop(); }
@@ -230,7 +242,7 @@ public class MenuTests
 
 	static string[] Shown(string path) { return Texts(Player.Screen(), path); }
 
-	// J14 in a game (debug build; InGameSettingsDebugUI.Show and the command list have no opener): debug info,
+	// J14 in a game (debug build; the in-game menu's "Debug Options" row; the command list has no opener): debug info,
 	// jump to a command, the chapter list, the command list resuming at a row, GameSettingUI's rows (only the name
 	// outside a debug build), a grant through the in-game input, and the dev-server switch logging in there.
 	[Fact]
@@ -243,8 +255,8 @@ public class MenuTests
 			Environment.SetEnvironmentVariable("QUAVOTO_DEV_SERVER_URL", "http://localhost:" + dev.Port + "/");
 			InProcess(server, true, true);
 			const string Ui = "InGameSettingsDebugUI(Clone)/Content/";
-			InGameSettingsDebugUI.Show();
-			Host.RunUntilIdle();
+			Action open = () => { Player.Tap("BtnMenu"); Player.Tap(Menu + "Options/OptBtn(Clone)"); };
+			open();
 			Assert.Equal(new[] { "JUMP TO", "AUTO", "CHAPTER CHANGE", "MORE OPTIONS" }, Shown(Ui + "SettingItem(Clone)/Title"));
 			Player.Tap(Ui + "SettingItemToggle(Clone)");
 			Assert.Equal(new[] { "drama 1 episode 101 chapter 1 command 2/12" }, Shown("InGameDebugUI(Clone)/Info"));
@@ -255,8 +267,7 @@ public class MenuTests
 			Player.Tap("ModalAd(Clone)/Window/BtnClose");
 			Assert.Equal(new[] { " I'm Mina. And you are Ann, right? It says so on your umbrella." }, Shown("textbg/context"));
 
-			InGameSettingsDebugUI.Show();
-			Host.RunUntilIdle();
+			open();
 			Player.Tap(Ui + "SettingItem(Clone)#3");
 			Assert.Equal(new[] { "Arrival", "The Regular" }, Shown("ModalChapterList(Clone)/Content/SettingItem(Clone)/Title"));
 			Player.Tap("ModalChapterList(Clone)/Content/SettingItem(Clone)#2");
@@ -284,8 +295,7 @@ public class MenuTests
 			Environment.SetEnvironmentVariable("UNITY_DEBUG_BUILD", "1");
 			Assert.Equal(new[] { "Name" }, Shown("ModalGameSettingUI(Clone)/Content/*(Clone)/Title"));
 
-			InGameSettingsDebugUI.Show();
-			Host.RunUntilIdle();
+			open();
 			Player.Tap(Ui + "SettingItem(Clone)#4");
 			int rubies = UserDataManager.Instance.UserStatus.Ruby;
 			Player.Tap(DebugRow + "#5");

@@ -90,7 +90,9 @@ public class PlayTests
 				Assert.Contains(Line + "\" Don't go yet. Choose again.\"", game.Send("tap Choice3"));
 				Assert.Contains(Choices + "Choice3/Text: \"Leave early\"", game.Send("tap"));
 				Assert.Contains(Line + "\" A gift? For me?\"", game.Send("tap Choice4"));
-				Assert.Contains(Line + "\" You're the best, Ann.\"", game.Send("tap"));
+				screen = game.Send("tap");
+				Assert.Contains(Line + "\" You're the best, Ann.\"", screen);
+				Assert.Contains("Stage/chara/Mina/smile: [image mina_smile]", screen);
 				Assert.Contains(Line + "\" Something rattles in the back.\"", game.Send("tap"));
 				screen = game.Send("tap");
 				Assert.Contains(Line + "\" Something rattles in the back.\"", screen);

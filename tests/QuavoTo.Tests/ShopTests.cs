@@ -41,6 +41,7 @@ public class ShopTests
 				screen = game.Send("tap ticketsToggle");
 				Assert.Contains(Shop + "DealWrap/ShopDealTicketItem(Clone)/DealTitle: \"Ticket x3\"", screen);
 				Assert.Equal(2, Regex.Matches(screen, "Content/ShopTicketItem\\(Clone\\): \\[button\\]").Count);
+				Assert.Contains("ShopTicketItem(Clone)/TitleText: \"x10\"", screen);
 
 				HomeTests.Ask(server, folder, "060004", 2); // 50 points for a ticket, elsewhere: the server has 70 left
 				screen = game.Send("tap coinsToggle");
