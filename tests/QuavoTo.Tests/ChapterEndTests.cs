@@ -35,7 +35,7 @@ public class ChapterEndTests
 	// to chapter 3 on the server) ends its last released chapter: ModalChapterStart opens chapter 4 for a ticket; the
 	// episode's end asks a review (due on a first end), then ModalGameEnd, whose chapter restart spends a ticket and
 	// whose next end skips the review; its drama link opens; restarting all (a single-drama build: the drama is the
-	// app's) starts the prologue over; home saves and goes back to MainScene.
+	// app's) starts the prologue over; home saves and goes back to the build's menu.
 	[Fact]
 	public void ChapterEndsLeadToTheNextChapterTheEpisodeSelectAndTheGameEnd()
 	{
@@ -94,8 +94,8 @@ public class ChapterEndTests
 				Assert.Contains(Modals + "ModalMessage(Clone)/message: \"このエピソードを最初からやり直しますか？\"", game.Send("tap BtnRestartAll"));
 				game.Send("tap ok");
 				Assert.Contains(Line + "\" Rain taps on the window of a small café.\"", game.Send("tap ModalAd(Clone)/Window/BtnClose"));
-				screen = game.Send("tap BtnHome");
-				Assert.Contains("Canvas/Windows/MainPage(Clone)/ShopHeader(Clone)/HeaderTicketItem(Clone)/NumText: \"2\"", screen);
+				Assert.Contains("video: play intro", game.Send("tap BtnHome"));
+				Assert.Contains("IndividualScreen/ShopHeader(Clone)/HeaderTicketItem(Clone)/NumText: \"2\"", game.Send("key Space"));
 				Assert.DoesNotContain("Exception", game.Errors);
 				Assert.DoesNotContain(".prefab:", game.Errors);
 			}
