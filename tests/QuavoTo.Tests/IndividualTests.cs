@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
-using QuavoTo;
 using QuavoTo.Example;
-using UnityEngine;
 using Xunit;
 
 // J15 single-drama build: the same game with a config asset naming the sample drama (and an intro movie and menu
