@@ -42,8 +42,9 @@ public class DynamicVScrollText : DynamicScrollView
         // Each match skips leading whitespace and takes the longest run of 1 to charsByLine
         // characters that is followed by whitespace or the end of the text, so lines break at
         // spaces. Example with charsByLine 5: "aa bb cc" gives "aa bb" and "cc". Since a newline
-        // counts as whitespace, it also ends a line.
-        var _pattern = @"\s*(.{1," + charsByLine + @"})(?=\s|$)";
+        // counts as whitespace, it also ends a line. A longer run with no whitespace (a long word,
+        // Japanese prose) is cut after charsByLine characters: "aaaaaaa" gives "aaaaa" and "aa".
+        var _pattern = @"\s*(.{1," + charsByLine + @"}(?=\s|$)|.{" + charsByLine + @"})";
 
         this.lines = Regex.Matches(text, _pattern)
         .Cast<Match>()

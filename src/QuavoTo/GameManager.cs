@@ -1663,7 +1663,9 @@ namespace QuavoTo
         public void SaveGame(int slot)
         {
             int currentSlot = LoadedSaveData.SaveSlot;
+            string currentPath = LoadedSaveData.Path;
             SetSlot(slot);
+            LoadedSaveData.Path = ToSaveDataPath(LoadedSaveData.DramaId, LoadedSaveData.EpisodeId, slot);
 
             var engine = GameManager.Instance.Engine;
             if (int.Parse(engine.Manifest.Engine.Version) == (int)QUAVOTO_API_VERSION.V1)
@@ -1676,6 +1678,7 @@ namespace QuavoTo
             }
 
             SetSlot(currentSlot);
+            LoadedSaveData.Path = currentPath;
         }
 
         public void SetSlot(int slot)

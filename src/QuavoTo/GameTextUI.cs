@@ -260,11 +260,19 @@ public class GameTextUI : GNUIGameComponent {
 
             // Tags that start before the cut are restored from last to first: the close tag goes
             // at its end position, clamped to the cut, then the open tag goes at its start. For
-            // "a<b>cd</b>e" at length 2, "ac" becomes "ac</b>" and then "a<b>c</b>".
+            // "a<b>cd</b>e" at length 2, "ac" becomes "ac</b>" and then "a<b>c</b>". The close tag
+            // goes after the markup already restored for the tags inside this one, so
+            // "<i><b>cd</b></i>" comes back whole.
             for(int i = m_tags.Count - 1; i >= 0; i--) {
                 if(m_tags[i].from < length) {
                     if(m_tags[i].to >= 0) {
-                        s = s.Insert(m_tags[i].to > length ? length : m_tags[i].to, m_tags[i].close);
+                        int to = m_tags[i].to > length ? length : m_tags[i].to;
+                        int at = to;
+                        for(int j = i + 1; j < m_tags.Count; j++) {
+                            if(m_tags[j].from < to)
+                                at += m_tags[j].open.Length + m_tags[j].close.Length;
+                        }
+                        s = s.Insert(at, m_tags[i].close);
                     }
                     s = s.Insert(m_tags[i].from, m_tags[i].open);
                 }

@@ -273,6 +273,16 @@ public class MenuTests
 			Player.Tap("ModalChapterList(Clone)/Content/SettingItem(Clone)#2");
 			Player.Tap("ModalAd(Clone)/Window/BtnClose");
 			Assert.Equal(new[] { " You came back, Ann!" }, Shown("textbg/context"));
+			// a jump while the choice waits plays again from that command
+			Player.Tap();
+			Assert.Contains("Order a tea", Player.Screen());
+			open();
+			Player.Tap(Ui + "SettingItem(Clone)#1");
+			Player.Type("m_inputField", "3");
+			Player.Tap("m_okButton");
+			Player.Tap("ModalAd(Clone)/Window/BtnClose");
+			Assert.Equal(new[] { " You came back, Ann!" }, Shown("textbg/context"));
+			Assert.DoesNotContain("Order a tea", Player.Screen());
 
 			GameUIManager.ShowModal(ModalName.MODAL_COMMAND_LIST);
 			Host.RunUntilIdle();
@@ -417,6 +427,11 @@ public class MenuTests
 			Assert.EndsWith("word199 word200", Shown(Line).Last());
 			Player.Tap("ModalScrolledText(Clone)/BtnClose");
 			Assert.Null(Player.Find("ModalScrolledText(Clone)"));
+			// a run longer than a line, with no space in it, is cut into full lines: nothing is lost
+			ModalScrolledText.Show("short " + new string('x', 60));
+			Host.RunUntilIdle();
+			Assert.Equal(new[] { "short", new string('x', 50), new string('x', 10) }, Shown(Line));
+			Player.Tap("ModalScrolledText(Clone)/BtnClose");
 			ModalScrolledText.Show("short");
 			Host.RunUntilIdle();
 			Assert.Equal(new[] { "short" }, Shown(Line));

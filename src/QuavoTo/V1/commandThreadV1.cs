@@ -152,6 +152,11 @@ namespace QuavoTo.V1
 
 			while (STATUS != COMMAND_STATUS.PLAYING)
 			{
+				if (STATUS == COMMAND_STATUS.TERMINATING)
+				{
+					// 終了要求: 以降は進めず、スレッドの破棄を待つ
+					STATUS = COMMAND_STATUS.TERMINATED;
+				}
 				yield return null;
 			}
 
@@ -189,7 +194,7 @@ namespace QuavoTo.V1
 							yield return ApplyState();
 
 							bool choosen = false;
-							while (!choosen)
+							while (!choosen && STATUS != COMMAND_STATUS.TERMINATING)
 							{
 								if (Input.GetMouseButtonDown(0))
 								{
@@ -222,7 +227,7 @@ namespace QuavoTo.V1
 
 							//選択肢の結果CommandIdが変更されるまで無限ループ
 							int prevCommand = CommandId;
-							while (prevCommand == CommandId)
+							while (prevCommand == CommandId && STATUS != COMMAND_STATUS.TERMINATING)
 							{
 								yield return null;
 							}
