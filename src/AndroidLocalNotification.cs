@@ -4,6 +4,7 @@ using UnityEngine.SocialPlatforms.Impl;
 public class AndroidLocalNotification
 {
 	static string fullClassName = "com.genius.nativehelper.NotificationsController";
+	static System.Random rnd = new System.Random();
 
 	public static void ToastNotification(string _body, int milliseconds = 1500)
 	{
@@ -12,6 +13,7 @@ public class AndroidLocalNotification
 		if (notificationManager != null)
 		{
 			notificationManager.CallStatic("ToastNotification", _body, milliseconds);
+			notificationManager.Dispose();
 		}
 		else
 		{
@@ -27,7 +29,6 @@ public class AndroidLocalNotification
 	/// <returns>通知ID</returns>
 	public static int SendNotification(long delayMs, string title, string message, Color32? bgColor = null, string sound = "", long[] vibratePatern = null, Color? _lightColor = null, int blinkOnDur = 1000, int blinkOffDur = 1000, string largeIconBase64 = "", string smallIconBase64 = "")
 	{
-		System.Random rnd = new System.Random();
 		int id = rnd.Next();
 
 		return SendNotification( id, delayMs, title, message, bgColor, sound, vibratePatern, _lightColor, blinkOnDur, blinkOffDur, largeIconBase64, smallIconBase64);
@@ -43,7 +44,7 @@ public class AndroidLocalNotification
 	/// <returns>通知ID</returns>	
 	public static int SendNotification(int id,long delayMs, string title, string message, Color? bgColor = null, string sound = "", long[] vibratePatern = null, Color? _lightColor = null, int blinkOnDur = 1000, int blinkOffDur = 1000, string largeIconBase64 = "", string smallIconBase64 = "")
 	{
-		var lightColor = _lightColor.HasValue ? _lightColor.Value : new Color(255, 20, 147);
+		Color32 lightColor = _lightColor.HasValue ? (Color32)_lightColor.Value : new Color32(255, 20, 147, 255);
 		var lightColorInt = System.Convert.ToInt32((lightColor.r * 65536) + (lightColor.g * 256) + lightColor.b);
 		var notifyColor = ColorToHex(bgColor.HasValue ? bgColor.Value : Color.yellow);
 
@@ -52,6 +53,7 @@ public class AndroidLocalNotification
 		if (notificationManager != null)
 		{
 			notificationManager.CallStatic("SetLocalNotification", id, delayMs, title, message, notifyColor, sound, vibratePatern == null ? new long[] { 0, 1000, 250, 500, 250, 500 } : vibratePatern, new int[] { lightColorInt, blinkOnDur, blinkOffDur }, largeIconBase64, smallIconBase64);
+			notificationManager.Dispose();
 		}
 		else
 		{
@@ -71,6 +73,7 @@ public class AndroidLocalNotification
 		if (notificationManager != null)
 		{
 			notificationManager.CallStatic("ClearNotification", id);
+			notificationManager.Dispose();
 		}
 		else
 		{

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Xml;
 using System.Xml.Serialization;
@@ -42,7 +43,7 @@ namespace QuavoTo
 			{
 				float d;
 				string u;
-				if (m_attributes.TryGetValue(a, out u) && u != null && float.TryParse(u, out d))
+				if (m_attributes.TryGetValue(a, out u) && u != null && float.TryParse(u, NumberStyles.Float, CultureInfo.InvariantCulture, out d))
 					return d;
 				return def;
 			}
@@ -235,7 +236,7 @@ namespace QuavoTo
 						try
 						{
 							#pragma warning disable 0168
-							var val = Convert.ChangeType(value, f.FieldType);
+							var val = Convert.ChangeType(value, f.FieldType, CultureInfo.InvariantCulture);
 							f.SetValue(this, val);
 						}
 						catch (Exception e)
@@ -423,7 +424,7 @@ namespace QuavoTo
 						Layer l = new Layer();
 						l.name = name;
 						l.camera = ReadXmlAttribute(node, "camera");
-						if (!float.TryParse(ReadXmlAttribute(node, "influence"), out l.influence))
+						if (!float.TryParse(ReadXmlAttribute(node, "influence"), NumberStyles.Float, CultureInfo.InvariantCulture, out l.influence))
 							l.influence = 1;
 						Layers.Add(l);
 						continue;
@@ -509,7 +510,7 @@ namespace QuavoTo
 				if (!attr.TryGetValue(f.Name, out v) || string.IsNullOrEmpty(v))
 					continue;
 
-				object val = Convert.ChangeType(v, f.FieldType);
+				object val = Convert.ChangeType(v, f.FieldType, CultureInfo.InvariantCulture);
 				f.SetValue(node, val);
 			}
 			return node;
@@ -544,7 +545,7 @@ namespace QuavoTo
 				if ((f.Name == "x" || f.Name == "y") && (float)val == 0)
 					continue;
 
-				string v = val.ToString();
+				string v = Convert.ToString(val, CultureInfo.InvariantCulture);
 				if (string.IsNullOrEmpty(v))
 					continue;
 				if (f.Name == "layer" && string.Compare(layer, v) == 0)
@@ -591,7 +592,7 @@ namespace QuavoTo
 						foreach (var f in i.GetType().GetFields())
 						{
 							if (f.GetValue(i) != null)
-								xw.WriteAttributeString(f.Name, f.GetValue(i).ToString());
+								xw.WriteAttributeString(f.Name, Convert.ToString(f.GetValue(i), CultureInfo.InvariantCulture));
 						}
 						xw.WriteEndElement();
 					}
@@ -720,7 +721,7 @@ namespace QuavoTo
 			{
 				yield  return path;
 
-				int suffixPos = path.LastIndexOf("_ske.json");
+				int suffixPos = path != null ? path.LastIndexOf("_ske.json") : -1;
 				if (suffixPos > 0)
 				{
 					string atlasPath = path.Substring(0, suffixPos) + "_tex.json";
@@ -732,7 +733,7 @@ namespace QuavoTo
 						JsonData textureAtlasData = JsonHelper.FromJson(atlasText);
 						if (textureAtlasData != null)
 						{
-							var atlasImagePath = textureAtlasData["imagePath"];
+							var atlasImagePath = textureAtlasData.ContainsKey("imagePath") ? textureAtlasData["imagePath"] : null;
 							if (atlasImagePath != null)
 									yield return Path.Combine(Path.GetDirectoryName(atlasPath), atlasImagePath.ToString());
 						}

@@ -132,7 +132,7 @@ namespace QuavoTo
 		/// <returns></returns>
 		public static string GetOSType()
 		{
-			return "2";
+			return "1";
 		}
 
 		//Android

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using QuavoTo.V1;
 using Xunit;
@@ -83,5 +84,12 @@ choice
 		Assert.Same(cmds[34], outer.choiceEnd);
 		Assert.Same(outer, ((ChoiceRestartCommand)cmds[30]).choiceStart);
 		Assert.Equal(2f, ((WaitCommand)cmds[10]).Time);
+
+		// a fractional wait, read on a system whose locale writes decimals with a comma
+		var culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+		float time = ((WaitCommand)CommandParser.Parse("wait(1.5)")[0]).Time;
+		CultureInfo.CurrentCulture = culture;
+		Assert.Equal(1.5f, time);
 	}
 }

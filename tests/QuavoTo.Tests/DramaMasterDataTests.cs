@@ -23,6 +23,6 @@ public class DramaMasterDataTests
 		Assert.Equal((10, "k", "E", "ED", 100, 1, 4, 1), (ep.EpisodeId, ep.key, ep.title, ep.description, ep.StoryId, ep.EpisodeTypeId, ep.ChapterNum, ep.DramaId));
 		Assert.Equal((11, 101), (d.PrologueEpisodeId, d.GetStoryId(11)));
 		Assert.Equal(("b", null), (d.GetManifestData(9).hash, d.GetManifestData(2)));
-		Assert.Equal(NetworkDefine.GetAssetURL() + "icon/pkg/" + FileUtil.GetHashString("episode10-3-2-pkg"), ep.GetUrl(EpisodeMasterData.Size.B320x180));
+		Assert.Equal(NetworkDefine.GetAssetURL() + "icon/pkg/" + FileUtil.GetHashString("episode10-3-1-pkg"), ep.GetUrl(EpisodeMasterData.Size.B320x180));
 	}
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -13,11 +14,13 @@ using Xunit;
 // J22 library calls no screen makes, each on input made for it, in-process on a reset stand-in.
 public class LibraryTests
 {
-	// A canvas with an include, layers, every node form the editor writes; read, queried, edited, written back.
+	// A canvas with an include, layers, every node form the editor writes; read, queried, edited, written back
+	// (on a system whose locale writes decimals with a comma).
 	[Fact]
 	public void CanvasDataReadsIncludesAndRoundTripsThroughXml()
 	{
 		Host.Reset();
+		CultureInfo culture = CultureInfo.CurrentCulture, comma = new CultureInfo("de-DE");
 		var dir = Path.Combine(Path.GetTempPath(), "QuavoTo.Tests.Canvas");
 		if (Directory.Exists(dir)) Directory.Delete(dir, true);
 		Directory.CreateDirectory(dir);
@@ -34,7 +37,9 @@ public class LibraryTests
 
 		var data = new CanvasData();
 		Assert.False(data.Load(Path.Combine(dir, "none.xml")));
+		CultureInfo.CurrentCulture = comma;
 		Assert.True(data.Load(main));
+		CultureInfo.CurrentCulture = culture;
 		Assert.Equal((720, 1280, "Cafe", false), (data.Width, data.Height, data.Attribute("title"), data.HasAttribute("h2")));
 		Assert.Equal(new[] { Path.Combine(dir, "base.xml") }, data.Includes);
 		Assert.Equal(new[] { "chara:character:0.5", "ui::1", "bg:background:1" }, data.Layers.Select(l => l.name + ":" + l.camera + ":" + l.influence));
@@ -72,9 +77,11 @@ public class LibraryTests
 
 		// Written back (includes merged in, a layer without camera) and read again: the same canvas.
 		var saved = Path.Combine(dir, "saved.xml");
+		CultureInfo.CurrentCulture = comma;
 		File.WriteAllText(saved, data.ToXml());
 		var back = new CanvasData();
 		Assert.True(back.Load(saved));
+		CultureInfo.CurrentCulture = culture;
 		Assert.Empty(back.Includes);
 		Assert.Equal((720, "Cafe"), (back.Width, back.Attribute("title")));
 		Assert.Equal(data.Layers.Select(l => l.name + ":" + l.camera + ":" + l.influence), back.Layers.Select(l => l.name + ":" + l.camera + ":" + l.influence));

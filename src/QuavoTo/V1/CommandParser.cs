@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 namespace QuavoTo.V1
@@ -196,7 +197,7 @@ namespace QuavoTo.V1
 
                 if (args.Count > 0)
                 {
-                    float.TryParse(args[0], out waitCommand.Time);
+                    float.TryParse(args[0], NumberStyles.Float, CultureInfo.InvariantCulture, out waitCommand.Time);
                 }
 
                 commands.Add(waitCommand);
