@@ -384,6 +384,10 @@ namespace QuavoTo
                         });
                     }
                 }
+                else
+                {
+                    Play();
+                }
             },
             () =>
             {

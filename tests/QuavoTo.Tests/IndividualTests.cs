@@ -104,8 +104,8 @@ public class IndividualTests
 		finally { server.Stop(); }
 	}
 
-	// New game asks first: cancel keeps the save, OK resets the episode and plays it from its start. A key skips the
-	// intro; the language dialog closes or switches the language; Exit quits.
+	// New game asks first: cancel keeps the save, OK resets the episode and plays it from its start (with no save, too).
+	// A key skips the intro; the language dialog closes or switches the language; Exit quits.
 	[Fact]
 	public void NewGameAsksBeforeItResetsAKeySkipsTheIntroLanguageSwitchesExitQuits()
 	{
@@ -150,6 +150,21 @@ public class IndividualTests
 				Assert.DoesNotContain("ModalLanguage", screen);
 				Assert.Contains("Quit", game.Send("tap BtnExit"));
 				NoExceptions(game);
+			}
+			// The in-game language change deletes the saves: new game then starts the first episode afresh.
+			using (var game = new GameProcess(server.Port, folder, env))
+			{
+				game.Send("key Space");
+				game.Send("tap BtnContinueGame");
+				game.Send("tap ModalAd(Clone)/Window/BtnClose");
+				game.Send("tap BtnMenu");
+				game.Send("tap OptBtnIco(Clone)#3");
+				game.Send("tap OptBtn(Clone)#3");
+				game.Send("pick ModalList(Clone)/m_dropdown 1");
+				Assert.Contains(Menu + "BtnNewGame", game.Send("tap ModalList(Clone)/BtnSelect"));
+				Assert.False(File.Exists(save));
+				game.Send("tap BtnNewGame");
+				Assert.Contains("ModalAd(Clone)/Window/BtnClose", game.Send("tap ok"));
 			}
 		}
 		finally { server.Stop(); }
