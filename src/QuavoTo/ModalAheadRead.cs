@@ -132,14 +132,14 @@ namespace QuavoTo
 							string.Empty, () =>
 							{
 								GNUIBase loading = GlobalSceneManager.ShowLoading(true);
-								ApiManager.Instance.RequestUserStoryRestart(dmd.DramaId, emd.EpisodeId, chapterId, saveData.SaveSlot, () =>
+								ApiManager.Instance.RequestUserStoryRestart(dmd.DramaId, emd.EpisodeId, chapterId, 1, () =>
 								{
 									if (loading != null)
 									{
 										loading.Hide();
 									}
 									this.Hide();
-									saveData = GameManager.Instance.LoadSaveData(emd.DramaId, emd.EpisodeId, saveData.SaveSlot);
+									saveData = GameManager.Instance.LoadSaveData(emd.DramaId, emd.EpisodeId, 1);
 									if (saveData != null)
 									{
 										GameManager.Instance.StartGame(dmd, saveData);
@@ -225,14 +225,14 @@ namespace QuavoTo
 
 						GNUIBase loading = GlobalSceneManager.ShowLoading (true);
 
-						ApiManager.Instance.RequestUserStoryOpen (emd.DramaId, emd.EpisodeId, chapterId, saveData.SaveSlot, () => {
+						ApiManager.Instance.RequestUserStoryOpen (emd.DramaId, emd.EpisodeId, chapterId, 1, () => {
 							if (loading != null) {
 								loading.Hide ();
 							}
 
 							this.Hide ();
 
-							saveData = GameManager.Instance.LoadSaveData (emd.DramaId, emd.EpisodeId, saveData.SaveSlot);
+							saveData = GameManager.Instance.LoadSaveData (emd.DramaId, emd.EpisodeId, 1);
 							if (saveData != null) {
 								GameManager.Instance.StartGame (dmd, saveData);
 							}

@@ -141,13 +141,13 @@ namespace QuavoTo
 
 						GNUIBase loading = GlobalSceneManager.ShowLoading (true);
 
-						ApiManager.Instance.RequestUserStoryOpen (emd.DramaId, emd.EpisodeId, chapterId, saveData.SaveSlot, () => {
+						ApiManager.Instance.RequestUserStoryOpen (emd.DramaId, emd.EpisodeId, chapterId, 1, () => {
 							if (loading != null) {
 								loading.Hide ();
 							}
 							this.Hide ();
 
-							saveData = GameManager.Instance.LoadSaveData (emd.DramaId, emd.EpisodeId, saveData.SaveSlot);
+							saveData = GameManager.Instance.LoadSaveData (emd.DramaId, emd.EpisodeId, 1);
 							if (saveData != null) {
 								GameManager.Instance.StartGame (dmd, saveData);
 							}
