@@ -82,7 +82,7 @@ namespace QuavoTo
 					// ゲーム中に、ゲームを終了してストーリーメニューに戻り、もう一回ゲームに入りなおすときはstop
 					GameManager.Instance.SetOutGameFlg();
 					// もし章IDが違うなら再読込をかける
-					if(GameManager.Instance.LoadedSaveData.ChapterId != emd.ChapterNum){
+					if(GameManager.Instance.LoadedSaveData.ChapterId != GameManager.Instance.LoadSaveData(dmd.DramaId,emd.EpisodeId,1).ChapterId){
 						StartEpisode();	
 					}
 				}

@@ -76,7 +76,8 @@ namespace QuavoTo
 
 		public static void InitialiseUI(GNUIBase ui, IDictionary<string, object> param = null, Action<IDictionary<string, object>> cb = null)
 		{
-            var i18Nc = ui.gameObject.GetComponent<I18nComponent>() ?? ui.gameObject.AddComponent<I18nComponent>();
+            var i18Nc = ui.gameObject.GetComponent<I18nComponent>();
+			if (i18Nc == null) i18Nc = ui.gameObject.AddComponent<I18nComponent>();
 			ui.Initialize(param, cb);
 			ui.Open();
 			ui.Init();

@@ -16,7 +16,7 @@ namespace QuavoTo
 		
 		private const string COUNT_DOWN = "CountDown";
 		private const string COUNT_DOWN_TEXT = "CountDownText";
-		static bool isOpen = false;
+		bool isOpen = false;
 		
 		[SerializeField]
 		private Text m_TicketNumText;
@@ -31,6 +31,7 @@ namespace QuavoTo
 		private GameObject m_CoolDownObj;
 		
 		private int m_ticketNum = 0;
+		private int m_punchTime = -1;
 		
 		public HeaderTicketItem() : base()
 		{
@@ -95,8 +96,9 @@ namespace QuavoTo
 				}
 				TimeSpan ts = TimeSpan.FromSeconds((double)refillTime);
 				m_CoolDownTime.text = string.Format ("{0:D2}:{1:D2}:{2:D2}", ts.Hours, ts.Minutes, ts.Seconds);
-				if (ts.Seconds % 5 == 0) {
-					transform.localScale = Vector3.one;
+				if (ts.Seconds % 5 == 0 && refillTime != m_punchTime) {
+					m_punchTime = refillTime;
+					m_CoolDownObj.transform.localScale = Vector3.one;
 					iTween.PunchScale(m_CoolDownObj, new Vector3(0.2f, 0.3f), 1f);
 				}
 

@@ -301,13 +301,16 @@ namespace QuavoTo
                     {
                         UIManager.Instance.ShowMessageModal(message, string.Empty, okCb);
                     }
-                    // Returns so the not-enough-ticket dialog below opens only after the checks
-                    // above fail.
+                    // Returns so the not-enough-ticket dialog below opens only after the ticket
+                    // check above fails.
                     return;
                 }
             }
 
-            GlobalSceneManager.ShowModal<ModalNotEnoughTicket>(ModalName.MODAL_NOT_ENOUGH_TICKET);
+            if (dmd != null && emd != null)
+            {
+                GlobalSceneManager.ShowModal<ModalNotEnoughTicket>(ModalName.MODAL_NOT_ENOUGH_TICKET);
+            }
         }
 
         public void OnBackToHome()

@@ -22,6 +22,7 @@ public class ModalNotEnoughTicket : GNUIModal
 	[SerializeField] GameObject 	m_header;
 
 	Button BtnCancel;
+	int m_punchTime = -1;
 
 	void Awake(){
 		
@@ -55,21 +56,25 @@ public class ModalNotEnoughTicket : GNUIModal
 	public void Refresh() {
 
 		if(SingletonMonoBehaviour<UserDataManager>.Instance.IsRefillingTicket()){
+			bool isOpen = m_CoolDownObj.activeSelf;
 			m_CoolDownObj.SetActive(true);
 			int time = (int)SingletonMonoBehaviour<UserDataManager>.Instance.GetTimeTillRefillTicekt();
 
 			if (time >= 0) {
-				System.Action cb = ()=>{};
+				if (!isOpen) {
+					System.Action cb = ()=>{};
 
-				m_CoolDownObj.transform.localScale = Vector3.one;
-				iTween.ScaleFrom(m_CoolDownObj, iTween.Hash("scale", Vector3.zero, "oncomplete", cb));
+					m_CoolDownObj.transform.localScale = Vector3.one;
+					iTween.ScaleFrom(m_CoolDownObj, iTween.Hash("scale", Vector3.zero, "oncomplete", cb));
+				}
 
 				var t = TimeSpan.FromSeconds (time);
 
 				m_CoolDownTime.text = string.Format ("{0:D2}:{1:D2}:{2:D2}", t.Hours, t.Minutes, t.Seconds);
 
-				if (t.Seconds % 5 == 0) {
-					transform.localScale = Vector3.one;
+				if (t.Seconds % 5 == 0 && time != m_punchTime) {
+					m_punchTime = time;
+					m_CoolDownObj.transform.localScale = Vector3.one;
 					iTween.PunchScale (m_CoolDownObj, new Vector3 (0.2f, 0.3f), 1);
 				}
 			} else {
