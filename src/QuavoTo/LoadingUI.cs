@@ -28,7 +28,7 @@ namespace QuavoTo
         {
             if (LoadingObj)
             {
-                LoadingObj.SetActive(true);
+                LoadingObj.SetActive(false);
             }
             if (ProgressBar)
             {

@@ -130,7 +130,7 @@ namespace QuavoTo {
       if (m_loading) {
         m_loading.Hide(onHide);
       } else {
-        onHide();
+        onHide?.Invoke();
       }
     }
 

@@ -124,10 +124,10 @@ namespace QuavoTo
 								if (loading != null)
 								{
 									loading.Hide();
-
-									dramaMasterData = MasterDataManager.Instance.GetDramaMasterData(dramaMasterData.DramaId);
-									GameManager.Instance.RequestGameStart(dramaMasterData.DramaId, dramaMasterData.EpisodeList.First().EpisodeId, 1);
 								}
+
+								dramaMasterData = MasterDataManager.Instance.GetDramaMasterData(dramaMasterData.DramaId);
+								GameManager.Instance.RequestGameStart(dramaMasterData.DramaId, dramaMasterData.EpisodeList.First().EpisodeId, 1);
 							}, () =>
 							{
 								if (loading != null)

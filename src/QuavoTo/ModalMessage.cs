@@ -26,7 +26,7 @@ public class ModalMessage : GNUIModal
 		{
 			title.SetText(Data.GetValueOrDefault(LBL_TITLE)?.ToString());
 		}
-		title.gameObject.SetActive(!string.IsNullOrEmpty(title?.text));
+		title?.gameObject.SetActive(!string.IsNullOrEmpty(title?.text));
 
 
 		if (Data.ContainsKey("canBeClosed") && (bool)Data["canBeClosed"])

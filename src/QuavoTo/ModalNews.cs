@@ -42,6 +42,9 @@ public class ModalNews : GNUIModal
 			cb: OnCall,
 			http: true,
 			err: err => { 
+				OnLoadEvents.Clear ();
+				Mirror.transform.localScale = Vector3.one;
+				WebView.SetVisibility (true);
 			},
 			ld: OnLoad
             
@@ -120,7 +123,7 @@ public class ModalNews : GNUIModal
 					"scale", Vector3.zero,
 					"time", 0.5f,
 					"oncomplete", new System.Action (() => {
-						var loadUrl = "http://localhost:8000/newscont/" + mess[1] + "/content.html";
+						var loadUrl = NetworkDefine.GetAssetURL() + "newscont/" + mess[1] + "/content.html";
 						OnLoadEvents.Add (loadUrl, () => {
 							iTween.ScaleTo (
 								Mirror.gameObject,

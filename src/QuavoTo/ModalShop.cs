@@ -108,7 +108,7 @@ public class ModalShop : GNUIModal
                 }
             } 
         });
-        if((bool)Data["showHeader"]) ShopHeader.Show(this.transform);   
+        if(Data!=null && Data.ContainsKey("showHeader") && (bool)Data["showHeader"]) ShopHeader.Show(this.transform);   
     }
     public void SetTab(string toggleName)
     {

@@ -152,7 +152,7 @@ public class MenuTests
 				Assert.DoesNotContain("Exception", game.Errors);
 				folder = game.Folder;
 			}
-			// A later start plays at the main volume saved.
+			// A later start plays at the main volume saved; a language change whose save fails leaves it playable.
 			using (var game = new GameProcess(server.Port, folder))
 			{
 				game.Send("tap DramaHorizontalGroupItem(Clone)#1");
@@ -160,6 +160,17 @@ public class MenuTests
 				game.Send("tap ModalAd(Clone)/Window/BtnClose");
 				game.Send("tap BtnMenu");
 				Assert.Contains("ModalGameSettingUI(Clone)/MainVolume: [slider 0.5]", game.Send("tap OptBtnIco(Clone)#4"));
+				// a language picked while the server is down: the failed save leaves no loading over the game's taps
+				game.Send("tap ModalGameSettingUI(Clone)/BtnClose");
+				game.Send("tap OptBtnIco(Clone)#3");
+				game.Send("tap OptBtn(Clone)#3");
+				server.Stop();
+				game.Send("pick m_dropdown 1");
+				game.Send("tap BtnSelect");
+				game.Send("tap ModalGameCommonMenu(Clone)/BtnHide");
+				game.Send("tap ModalAd(Clone)/Window/BtnClose");
+				game.Send("tap");
+				Assert.Contains("context: \" You warm your hands on the cup.\"", game.Send("tap"));
 			}
 		}
 		finally { server.Stop(); }
@@ -317,7 +328,8 @@ public class MenuTests
 		}
 	}
 
-	// J17 (ModalNews.Show; its screen opener is a debug row): the web view loads the page and is shown; OK closes.
+	// J17 (ModalNews.Show; its screen opener is a debug row): the web view loads the page and is shown; a notice it
+	// opens loads from the game's server; OK closes.
 	[Fact]
 	public void NewsLoadsThePageInTheWebViewAndOkCloses()
 	{
@@ -328,6 +340,11 @@ public class MenuTests
 			ModalNews.Show();
 			Host.RunUntilIdle();
 			Assert.EndsWith("webview: http://google.co.jp/\n", output.ToString().Replace("\r", ""));
+			Assert.True(UnityEngine.Object.FindObjectOfType<WebViewObject>().visibility);
+			// the page's Unity.call("openNotice:7"): the notice comes from the game's server
+			typeof(ModalNews).GetMethod("OnCall", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(Player.Find("ModalNews(Clone)").GetComponent<ModalNews>(), new object[] { "openNotice:7" });
+			Host.RunUntilIdle();
+			Assert.EndsWith("webview: http://localhost:" + server.Port + "/files/newscont/7/content.html\n", output.ToString().Replace("\r", ""));
 			Assert.True(UnityEngine.Object.FindObjectOfType<WebViewObject>().visibility);
 			Player.Tap("ModalNews(Clone)/BtnOk");
 			Assert.Null(Player.Find("ModalNews(Clone)"));
