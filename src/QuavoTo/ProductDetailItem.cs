@@ -88,7 +88,7 @@ namespace QuavoTo {
                 if(SingletonMonoBehaviour<GameManager>.Instance.IsInGame && SingletonMonoBehaviour<GameManager>.Instance.LoadedSaveData.EpisodeId == episodeId){
                     //同じエピソードを起動していたら、プレイ中の番組をバックグラウンドに。
                     SingletonMonoBehaviour<GameManager>.Instance.SetOutGameFlg();
-                    if(SingletonMonoBehaviour<GameManager>.Instance.LoadedSaveData.ChapterId != emd.ChapterNum){
+                    if(SingletonMonoBehaviour<GameManager>.Instance.LoadedSaveData.ChapterId != SingletonMonoBehaviour<GameManager>.Instance.LoadSaveData(dmd.DramaId, emd.EpisodeId, (int)GameManager.SaveSlot.Normal).ChapterId){
                         OnStartPrologue();
                     }
                 }
