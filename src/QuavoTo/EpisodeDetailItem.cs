@@ -76,19 +76,19 @@ namespace QuavoTo
 			if (GameManager.Instance.ExistsSaveData(dmd.DramaId,emd.EpisodeId,1))
 			{
 				// 途中データがあったら
+				// 章IDを探す
+				UserSaveData savedata = GameManager.Instance.LoadSaveData(dmd.DramaId,emd.EpisodeId,1);
 				
 				// ゲーム画面を閉じたあと、エピソードメニュー画面からもう一回ゲーム画面を開いたとき、このエピソードの続きから再開出来ない対策
 				if(GameManager.Instance.IsInGame && GameManager.Instance.LoadedSaveData.EpisodeId == emd.EpisodeId){
 					// ゲーム中に、ゲームを終了してストーリーメニューに戻り、もう一回ゲームに入りなおすときはstop
 					GameManager.Instance.SetOutGameFlg();
 					// もし章IDが違うなら再読込をかける
-					if(GameManager.Instance.LoadedSaveData.ChapterId != GameManager.Instance.LoadSaveData(dmd.DramaId,emd.EpisodeId,1).ChapterId){
+					if(GameManager.Instance.LoadedSaveData.ChapterId != savedata.ChapterId){
 						StartEpisode();	
 					}
 				}
 
-				// 章IDを探す
-				UserSaveData savedata = GameManager.Instance.LoadSaveData(dmd.DramaId,emd.EpisodeId,1);
 				StartButton.GetComponentInChildren<Text>().text = MasterDataManager.Instance.I18N("BUTTON_RESUME");
 				if(savedata != null){
 					chapter = savedata.ChapterId;

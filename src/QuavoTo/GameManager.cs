@@ -1663,9 +1663,7 @@ namespace QuavoTo
         public void SaveGame(int slot)
         {
             int currentSlot = LoadedSaveData.SaveSlot;
-            string currentPath = LoadedSaveData.Path;
             SetSlot(slot);
-            LoadedSaveData.Path = ToSaveDataPath(LoadedSaveData.DramaId, LoadedSaveData.EpisodeId, slot);
 
             var engine = GameManager.Instance.Engine;
             if (int.Parse(engine.Manifest.Engine.Version) == (int)QUAVOTO_API_VERSION.V1)
@@ -1678,12 +1676,12 @@ namespace QuavoTo
             }
 
             SetSlot(currentSlot);
-            LoadedSaveData.Path = currentPath;
         }
 
         public void SetSlot(int slot)
         {
             LoadedSaveData.SaveSlot = slot;
+            LoadedSaveData.Path = ToSaveDataPath(LoadedSaveData.DramaId, LoadedSaveData.EpisodeId, slot);
         }
         #endregion
 

@@ -305,10 +305,7 @@ namespace QuavoTo
                     // check above fails.
                     return;
                 }
-            }
 
-            if (dmd != null && emd != null)
-            {
                 GlobalSceneManager.ShowModal<ModalNotEnoughTicket>(ModalName.MODAL_NOT_ENOUGH_TICKET);
             }
         }

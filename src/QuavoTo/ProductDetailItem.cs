@@ -85,14 +85,14 @@ namespace QuavoTo {
 
             int chapter = 1; //ダミー
             if(SingletonMonoBehaviour<GameManager>.Instance.ExistsSaveData(dmd.DramaId, emd.EpisodeId, (int)GameManager.SaveSlot.Normal)){
+                UserSaveData data = SingletonMonoBehaviour<GameManager>.Instance.LoadSaveData(dmd.DramaId, emd.EpisodeId, (int)GameManager.SaveSlot.Normal);
                 if(SingletonMonoBehaviour<GameManager>.Instance.IsInGame && SingletonMonoBehaviour<GameManager>.Instance.LoadedSaveData.EpisodeId == episodeId){
                     //同じエピソードを起動していたら、プレイ中の番組をバックグラウンドに。
                     SingletonMonoBehaviour<GameManager>.Instance.SetOutGameFlg();
-                    if(SingletonMonoBehaviour<GameManager>.Instance.LoadedSaveData.ChapterId != SingletonMonoBehaviour<GameManager>.Instance.LoadSaveData(dmd.DramaId, emd.EpisodeId, (int)GameManager.SaveSlot.Normal).ChapterId){
+                    if(SingletonMonoBehaviour<GameManager>.Instance.LoadedSaveData.ChapterId != data.ChapterId){
                         OnStartPrologue();
                     }
                 }
-                UserSaveData data = SingletonMonoBehaviour<GameManager>.Instance.LoadSaveData(dmd.DramaId, emd.EpisodeId, (int)GameManager.SaveSlot.Normal);
 
                 StartButton.GetComponentInChildren<Text>().text = SingletonMonoBehaviour<MasterDataManager>.Instance.I18N(TextKeys.BUTTON_RESUME);
                 if(data!=null){
