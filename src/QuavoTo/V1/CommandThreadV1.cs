@@ -433,14 +433,12 @@ namespace QuavoTo.V1
 				{
 					var func = (FuncCommand)command;
 
-					bool processed = false;
 					if (m_responders != null)
 					{
 						foreach (var responder in m_responders)
 						{
 							if (responder.ApplyCommandToState(func.Name, func.Args, SceneStateManager.GetState(), Engine))
 							{
-								processed = true;
 								break;
 							}
 						}
@@ -495,7 +493,6 @@ namespace QuavoTo.V1
 				}
 				else if (command.GetType() == typeof(PurchaseCommand))
 				{
-					PurchaseCommand purchaseCommand = (PurchaseCommand)command;
 					CommandId += 1;
 				}
 				else
