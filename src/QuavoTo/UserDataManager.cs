@@ -147,7 +147,7 @@ namespace QuavoTo {
 			foreach(KeyValuePair<MessagePackObject, MessagePackObject> pair in dict) {
 				string key1 = pair.Key.AsString();
 				MessagePackObject value = pair.Value;
-				if(string.Equals("040002", key1)) {
+				if(string.Equals(ApiDefine.EP_SCHEDULE, key1)) {
 					MessagePackObjectDictionary dictionary = value.AsDictionary();
 					foreach(KeyValuePair<MessagePackObject, MessagePackObject> pair2 in dictionary) {
 						string key2 = pair2.Key.AsString();
