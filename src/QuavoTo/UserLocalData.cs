@@ -206,7 +206,7 @@ namespace QuavoTo
 			try
 			{
 				JsonMapper.RegisterImporter(floatImporter);
-				JsonMapper.RegisterImporter<double, float>((ImporterFunc<double, float>) ((v) => Convert.ToSingle(v)));
+				JsonMapper.RegisterImporter<double, float>((v) => Convert.ToSingle(v));
 				uld = JsonMapper.ToObject<UserLocalData>(json);
 				return true;
 			}
