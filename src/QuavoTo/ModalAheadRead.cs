@@ -37,9 +37,9 @@ namespace QuavoTo
 					}
 					m_restart_chapter.SetText (string.Format (MasterDataManager.Instance.I18N ("RESTART_CURRENT_CHAPTER"), chapterId.ToString ()));
 
-					if (emd.EpisodeTypeId == 6) {
+					if (emd.EpisodeTypeId == EpisodeType.EPISODE_TYPE_DAILY) {
 						m_schedule.SetText (MasterDataManager.Instance.I18N ("DAILY_TEXT"));
-					} else if (emd.EpisodeTypeId == 4) {
+					} else if (emd.EpisodeTypeId == EpisodeType.EPISODE_TYPE_WEEKLY) {
 						m_schedule.SetText (MasterDataManager.Instance.I18N ("WEEKLY_TEXT"));
 					} else {
 						m_schedule.SetText (String.Empty);

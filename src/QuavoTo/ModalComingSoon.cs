@@ -55,11 +55,11 @@ namespace QuavoTo
 
                     // Episode type 6 shows the DAILY_TEXT string and type 4 the WEEKLY_TEXT
                     // string. Any other type empties the label.
-                    if (emd.EpisodeTypeId == 6)
+                    if (emd.EpisodeTypeId == EpisodeType.EPISODE_TYPE_DAILY)
                     {
                         m_schedule.SetText(MasterDataManager.Instance.I18N("DAILY_TEXT"));
                     }
-                    else if (emd.EpisodeTypeId == 4)
+                    else if (emd.EpisodeTypeId == EpisodeType.EPISODE_TYPE_WEEKLY)
                     {
                         m_schedule.SetText(MasterDataManager.Instance.I18N("WEEKLY_TEXT"));
                     }

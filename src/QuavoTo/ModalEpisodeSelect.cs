@@ -23,7 +23,7 @@ namespace QuavoTo
 			//リストを回して情報選択
 			foreach (var episodeInfo in dramaMasterData.EpisodeList)
 			{
-				if (episodeInfo.EpisodeTypeId == 1)
+				if (episodeInfo.EpisodeTypeId == EpisodeType.EPISODE_TYPE_NORMAL)
 				{
 					var itemParam = new Dictionary<string, object>
 					{
