@@ -143,19 +143,19 @@ namespace QuavoTo
 
                             if (thumbnail)
                             {
-                                // If the image at index 3 is already cached, it loads directly.
-                                // Otherwise the index 2 image is shown first, and the index 3
+                                // If the larger image is already cached, it loads directly.
+                                // Otherwise the smaller image is shown first, and the larger
                                 // image is requested from that load's callback.
-                                var url = dmd.GetUrl(3);
+                                var url = dmd.GetUrl(DramaMasterData.Size.B640x360);
                                 if (DownloadManager.IsCached(url))
                                 {
                                     thumbnail.LoadImage(url, null);
                                 }
                                 else
                                 {
-                                    url = dmd.GetUrl(2);
+                                    url = dmd.GetUrl(DramaMasterData.Size.B480x270);
                                     thumbnail.LoadImage(url, ()=> {
-                                        url = dmd.GetUrl(3);
+                                        url = dmd.GetUrl(DramaMasterData.Size.B640x360);
                                         thumbnail.LoadImage(url, null);
                                     });
                                 }
@@ -170,16 +170,16 @@ namespace QuavoTo
 
                             if (thumbnail)
                             {
-                                var url = emd.GetUrl(3);
+                                var url = emd.GetUrl(EpisodeMasterData.Size.B320x180);
                                 if (DownloadManager.IsCached(url))
                                 {
                                     thumbnail.LoadImage(url, null);
                                 }
                                 else
                                 {
-                                    url = emd.GetUrl(2);
+                                    url = emd.GetUrl(EpisodeMasterData.Size.B160x090);
                                     thumbnail.LoadImage(url, ()=>{
-                                        url = emd.GetUrl(3);
+                                        url = emd.GetUrl(EpisodeMasterData.Size.B320x180);
                                         thumbnail.LoadImage(url, null);
                                     });
                                 }

@@ -70,22 +70,22 @@ namespace QuavoTo
 
 
                     // The prologue shows the drama's title and artwork, and other episodes show
-                    // their own. A cached index 3 image loads directly. Otherwise index 2 loads
-                    // first and index 3 is requested from its callback.
+                    // their own. A cached larger image loads directly. Otherwise the smaller one
+                    // loads first and the larger one is requested from its callback.
                     if (dmd.PrologueEpisodeId == emd.EpisodeId)
                     {
                         m_title.SetText(dmd.title);
-                        var url = dmd.GetUrl(3);
+                        var url = dmd.GetUrl(DramaMasterData.Size.B640x360);
                         if (DownloadManager.IsCached(url))
                         {
                             thumbnail.LoadImage(url, null);
                         }
                         else
                         {
-                            url = dmd.GetUrl(2);
+                            url = dmd.GetUrl(DramaMasterData.Size.B480x270);
                             thumbnail.LoadImage(url, () =>
                             {
-                                url = dmd.GetUrl(3);
+                                url = dmd.GetUrl(DramaMasterData.Size.B640x360);
                                 thumbnail.LoadImage(url, null);
                             });
                         }
@@ -94,17 +94,17 @@ namespace QuavoTo
                     {
                         m_title.SetText(emd.title);
 
-                        var url = emd.GetUrl(3);
+                        var url = emd.GetUrl(EpisodeMasterData.Size.B320x180);
                         if (DownloadManager.IsCached(url))
                         {
                             thumbnail.LoadImage(url, null);
                         }
                         else
                         {
-                            url = emd.GetUrl(2);
+                            url = emd.GetUrl(EpisodeMasterData.Size.B160x090);
                             thumbnail.LoadImage(url, () =>
                             {
-                                url = emd.GetUrl(3);
+                                url = emd.GetUrl(EpisodeMasterData.Size.B320x180);
                                 thumbnail.LoadImage(url, null);
                             });
                         }
