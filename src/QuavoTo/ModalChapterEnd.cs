@@ -43,19 +43,19 @@ namespace QuavoTo
 
 			if (BtnRestartChapter) {
 				BtnRestartChapter.interactable = existsBackup;
-				BtnRestartChapter.onClick.AddListener (this.RestartChaptr);
+				BtnRestartChapter.onClick.AddListener (this.RestartChapter);
 				BtnRestartChapter.gameObject.SetActive (chapterId == 1 ? true : false);
 			}
 
 			if (BtnRestartWithTicket) {
 				BtnRestartWithTicket.interactable = existsBackup;
-				BtnRestartWithTicket.onClick.AddListener (this.RestartChaptr);
+				BtnRestartWithTicket.onClick.AddListener (this.RestartChapter);
 				BtnRestartWithTicket.gameObject.SetActive (chapterId > 1 ? true : false);
 			}
 
 			if (BtnDramaLink)
 			{
-				BtnDramaLink.onClick.AddListener(JumpDramaLik);
+				BtnDramaLink.onClick.AddListener(JumpDramaLink);
 			}
 
 			if (BtnContinueOn)
@@ -85,7 +85,7 @@ namespace QuavoTo
 			BtnDramaLink = this.transform.Child <Button>(BTN_DRAMA_LINK, true);
 		}
 
-		public void RestartChaptr()
+		public void RestartChapter()
 		{
 			int dramaId = GameManager.Instance.LoadedSaveData.DramaId;
 			int episodeId = GameManager.Instance.LoadedSaveData.EpisodeId;
@@ -163,7 +163,7 @@ namespace QuavoTo
 			}
 		}
 
-		private void JumpDramaLik()
+		private void JumpDramaLink()
 		{
 			DeviceUtil.OpenRecommendUrl();
 

@@ -38,7 +38,7 @@ namespace QuavoTo
 			if (BtnDramaLink)
 			{
 				BtnDramaLink.interactable = backupDataFlg;
-				BtnDramaLink.onClick.AddListener(JumpDramaLik);
+				BtnDramaLink.onClick.AddListener(JumpDramaLink);
 			}
 
 			if (BtnRestartAll)
@@ -144,7 +144,7 @@ namespace QuavoTo
 				});
 		}
 
-		private void JumpDramaLik()
+		private void JumpDramaLink()
 		{
 			DeviceUtil.OpenRecommendUrl();
 
