@@ -220,7 +220,7 @@ namespace QuavoTo
         Button AddButton(string label, System.Action onPush = null, bool closeAfter = false)
         {
             Button btn;
-            btn = MonoBehaviour.Instantiate(OptBtn, Vector2.zero, default(Quaternion), ContentOpts).GetComponent<Button>() as Button;
+            btn = MonoBehaviour.Instantiate(OptBtn, Vector2.zero, default(Quaternion), ContentOpts).GetComponent<Button>();
 
             TextMeshProUGUI proMesh = btn.transform.Child<TextMeshProUGUI>("TextPro");
             if (proMesh == null)
@@ -259,7 +259,7 @@ namespace QuavoTo
         Button AddButton(string label, string iconName, System.Action onPush, bool closeAfter = false)
         {
             Button btn;
-            btn = MonoBehaviour.Instantiate(OptBtnIco, Vector2.zero, default(Quaternion), ContentOpts).GetComponent<Button>() as Button;
+            btn = MonoBehaviour.Instantiate(OptBtnIco, Vector2.zero, default(Quaternion), ContentOpts).GetComponent<Button>();
 
             TextMeshProUGUI proMesh = btn.transform.Child<TextMeshProUGUI>("TextPro");
             if (proMesh == null)
@@ -311,7 +311,7 @@ namespace QuavoTo
         {
             Button btn;
 
-            btn = MonoBehaviour.Instantiate(LowerOptBtn, Vector2.zero, default(Quaternion), LowerContOpts).GetComponent<Button>() as Button;
+            btn = MonoBehaviour.Instantiate(LowerOptBtn, Vector2.zero, default(Quaternion), LowerContOpts).GetComponent<Button>();
             btn.onClick.AddListener(() =>
             {
                 if (closeAfter) { Hide(); }
