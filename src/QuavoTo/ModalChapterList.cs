@@ -76,8 +76,6 @@ namespace QuavoTo
 				return;
 			}
 
-			QuavoToManifest manifest = GameManager.Instance.Engine.Manifest;
-
 			EpisodeManifest  episode = GameManager.Instance.Engine.Manifest.Episodes.Find(e => e.EpisodeId == saveData.StoryId);
 			if (episode != null) {
 				episode.Chapters.ForEach (chap => {
