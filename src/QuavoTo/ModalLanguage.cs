@@ -77,7 +77,7 @@ public class ModalLanguage :GNUIModal
     
     private void AddSettingItem(string title, Action cb = null)
     {
-        var newtsItemParam = new Dictionary<string, object>
+        var itemParam = new Dictionary<string, object>
         {
             {"title", title},
             {"OnClick", cb},
@@ -85,7 +85,7 @@ public class ModalLanguage :GNUIModal
         var item = GNUIManager.LoadUIBase(
             "Items/SettingItem",
             _parent: m_Content,
-            param: newtsItemParam
+            param: itemParam
         );
 
         m_loadObjList.Add(item.gameObject);
