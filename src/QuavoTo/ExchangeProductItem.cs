@@ -153,21 +153,21 @@ namespace QuavoTo
 			if(m_Description != null)
 				m_Description.SetText(epmd.Description);
 			
-			if (epmd.ExchangeAssetGroupId == 4) {
+			if (epmd.ExchangeAssetGroupId == AssetGroupType.ASSET_GROUP_TAPJOY_POINT) {
 				if(m_ExchangeAssetNum != null)
 					m_ExchangeAssetNum.SetText(epmd.ExchangeAssetNum.NumFormat() + " pt");
 
 				if(m_ExchangeAssetNumPro != null)
 					m_ExchangeAssetNumPro.SetText(epmd.ExchangeAssetNum.NumFormat() + " pt");
 
-			} else if (epmd.ExchangeAssetGroupId == 3) {
+			} else if (epmd.ExchangeAssetGroupId == AssetGroupType.ASSET_GROUP_TICKET) {
 				if(m_ExchangeAssetNum != null)
 					m_ExchangeAssetNum.SetText(epmd.ExchangeAssetNum.NumFormat() + " ticket");
 
 				if(m_ExchangeAssetNumPro != null)
 					m_ExchangeAssetNumPro.SetText(epmd.ExchangeAssetNum.NumFormat() + " ticket");
 
-			} else if (epmd.ExchangeAssetGroupId == 2) {
+			} else if (epmd.ExchangeAssetGroupId == AssetGroupType.ASSET_GROUP_RUBY) {
 				if(m_ExchangeAssetNum != null)
 					m_ExchangeAssetNum.SetText(epmd.ExchangeAssetNum.NumFormat() + " ruby");
 
