@@ -13,8 +13,6 @@ public class DynamicScrollTextItem : UIBehaviour, IDynamicScrollViewItem
     
     public void onUpdateItem(int index, DynamicScrollView scrollView)
     {
-        var _font = line.font;
-        
         line.text            = string.Format("{0}", ((DynamicVScrollText)scrollView).lines[index]);
     }
 }

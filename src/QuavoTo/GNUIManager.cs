@@ -51,9 +51,8 @@ namespace QuavoTo
 
 		public static GNUIBase LoadUIBase(GameObject obj, Transform _parent, IDictionary<string, object> param = null, bool initialize = true)
 		{
-			var parent = _parent;
 			GameObject instance = UnityEngine.Object.Instantiate(obj);
-			instance.transform.SetParent(parent, false);
+			instance.transform.SetParent(_parent, false);
 			var ui = instance.GetComponent<GNUIBase>();
 			if (initialize)
 			{
@@ -64,8 +63,7 @@ namespace QuavoTo
 
 		public static GNUIBase LoadUIBase(GNUIBase instance, Transform _parent, IDictionary<string, object> param = null, bool initialize = true)
 		{
-			var parent = _parent;
-			instance.transform.parent = parent;
+			instance.transform.parent = _parent;
 			var ui = instance.GetComponent<GNUIBase>();
 			if (initialize)
 			{

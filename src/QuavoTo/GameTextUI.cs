@@ -37,8 +37,7 @@ public class GameTextUI : GNUIGameComponent {
                 PlayerPrefs.Save();
                 return false;
             }
-            var is1 = PlayerPrefs.GetInt(nameof(useBigFont)) == 1;
-            return is1;
+            return PlayerPrefs.GetInt(nameof(useBigFont)) == 1;
         }
         set {
             PlayerPrefs.SetInt(nameof(useBigFont), value ? 1 : 0);

@@ -157,8 +157,7 @@ namespace QuavoTo
 
         private static IEnumerator LoadSceneRoutine(string name, Action executeOnLoad)
         {
-            AsyncOperation async = new AsyncOperation();
-            async = SceneManager.LoadSceneAsync(name, LoadSceneMode.Additive);//UnityEngine.SceneManagement
+            AsyncOperation async = SceneManager.LoadSceneAsync(name, LoadSceneMode.Additive);//UnityEngine.SceneManagement
             while (!async.isDone)
             {
                 yield return null;

@@ -102,7 +102,7 @@ namespace QuavoTo
             var data = new Dictionary<string, object>();
             data["title"] = title;
             data["OnClick"] = cb;
-            var item = GNUIManager.LoadUIBase("Items/SettingItem", m_Content, data);
+            GNUIManager.LoadUIBase("Items/SettingItem", m_Content, data);
         }
 
         void AddSettingItemToggle(string title, bool toggleVar, System.Action<bool> cb = null)

@@ -227,8 +227,7 @@ namespace QuavoTo {
       if (m_mainOptions) {
         m_mainOptions.SetActive(false);
       }
-      var key = LoginManager.LoginType.NONE;
-      key = LoginManager.LoginType.GGPS;
+      var key = LoginManager.LoginType.GGPS;
       SingletonMonoBehaviour<LoginManager>.Instance.Login(key, () => {
         GeniusLogin(() => {
           LoadNextScene();

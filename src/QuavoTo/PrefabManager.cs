@@ -101,8 +101,7 @@ namespace QuavoTo
 
         public static void ConfigurePrefabs(string projectName = "", string langCode = "")
         {
-            var prefabsRoot = string.Empty;
-            prefabsRoot = "Custom/";
+            var prefabsRoot = "Custom/";
 
             // ADDED: localization support
             Debug.LogFormat("ConfigurePrefabs.prefabsRoot:{0}", prefabsRoot);
