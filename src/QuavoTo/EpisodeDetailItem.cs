@@ -51,16 +51,16 @@ namespace QuavoTo
 			m_Title.SetText(emd.title);
 			m_Description.SetText(emd.description);
 
-			string url = emd.GetUrl(3);
+			string url = emd.GetUrl(EpisodeMasterData.Size.B320x180);
 			if(DownloadManager.IsCached(url)){
                 ThumbnailImage.LoadImage(url);
 			}else{
 				// キャッシュされてないときは277のほうを利用する
-				url = emd.GetUrl(2);
+				url = emd.GetUrl(EpisodeMasterData.Size.B160x090);
                 ThumbnailImage.LoadImage(url, () =>
                 {
                     // ダウンロードされたらあらためて720を読みに行く
-                    url = emd.GetUrl(3);
+                    url = emd.GetUrl(EpisodeMasterData.Size.B320x180);
                     ThumbnailImage.LoadImage(url);
                 });
 			}

@@ -46,7 +46,7 @@ namespace QuavoTo
 			m_Title.SetText(semd.title);
 			m_Description.SetText(semd.description);
 			
-			ThumbnailImage.LoadImage(semd.GetUrl(2));
+			ThumbnailImage.LoadImage(semd.GetUrl(EpisodeMasterData.Size.B160x090));
 		}
 	}
 }

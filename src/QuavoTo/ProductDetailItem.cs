@@ -58,15 +58,15 @@ namespace QuavoTo {
         public void SetDramaMasterData(DramaMasterData dmd){
             SetTitle(dmd.title);
             SetDescription(dmd.description);
-            string url = dmd.GetUrl(3);
+            string url = dmd.GetUrl(DramaMasterData.Size.B640x360);
             if(DownloadManager.IsCached(url))
             {
                 ThumbnailImage.LoadImage(url);
             }else
             {
-                url = dmd.GetUrl(2);
+                url = dmd.GetUrl(DramaMasterData.Size.B480x270);
                 ThumbnailImage.LoadImage(url, delegate {
-                    url = dmd.GetUrl(3);
+                    url = dmd.GetUrl(DramaMasterData.Size.B640x360);
                     ThumbnailImage.LoadImage(url);
                 });
             }
