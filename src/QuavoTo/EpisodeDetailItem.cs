@@ -73,11 +73,11 @@ namespace QuavoTo
 			EpisodeMasterData emd = (EpisodeMasterData)Data["EpisodeMasterData"];
 			DramaMasterData dmd = (DramaMasterData)Data["DramaMasterData"];
 			int chapter = 1;
-			if (GameManager.Instance.ExistsSaveData(dmd.DramaId,emd.EpisodeId,1))
+			if (GameManager.Instance.ExistsSaveData(dmd.DramaId,emd.EpisodeId,GameManager.DEFAULT_SAVE_SLOT))
 			{
 				// 途中データがあったら
 				// 章IDを探す
-				UserSaveData savedata = GameManager.Instance.LoadSaveData(dmd.DramaId,emd.EpisodeId,1);
+				UserSaveData savedata = GameManager.Instance.LoadSaveData(dmd.DramaId,emd.EpisodeId,GameManager.DEFAULT_SAVE_SLOT);
 				
 				// ゲーム画面を閉じたあと、エピソードメニュー画面からもう一回ゲーム画面を開いたとき、このエピソードの続きから再開出来ない対策
 				if(GameManager.Instance.IsInGame && GameManager.Instance.LoadedSaveData.EpisodeId == emd.EpisodeId){
@@ -105,7 +105,7 @@ namespace QuavoTo
 		public void StartEpisode()
 		{
 			EpisodeMasterData emd = (EpisodeMasterData)Data["EpisodeMasterData"];
-			GameManager.Instance.RequestGameStart(emd.DramaId,emd.EpisodeId,1);
+			GameManager.Instance.RequestGameStart(emd.DramaId,emd.EpisodeId,GameManager.DEFAULT_SAVE_SLOT);
 		}
 		
 		public void OnBtnStartEpisode()

@@ -27,10 +27,10 @@ namespace QuavoTo
 		{
 			EpisodeMasterData emd = (EpisodeMasterData)Data["EpisodeMasterData"];
 			DramaMasterData dmd = MasterDataManager.Instance.GetDramaMasterData(emd.DramaId);
-			UserSaveData savedata = GameManager.Instance.LoadSaveData(emd.DramaId,emd.EpisodeId,1);
+			UserSaveData savedata = GameManager.Instance.LoadSaveData(emd.DramaId,emd.EpisodeId,GameManager.DEFAULT_SAVE_SLOT);
 			
 			int chapter = 1;
-			int slot = 1;
+			int slot = GameManager.DEFAULT_SAVE_SLOT;
 			if(savedata != null){
 				chapter = savedata.ChapterId;
 				slot = savedata.SaveSlot;

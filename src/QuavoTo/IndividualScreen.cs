@@ -344,7 +344,7 @@ namespace QuavoTo
                     ScreenFade(MAIN_MENU_SCREEN, false, () =>
                     {
                         DramaMasterData drama = MasterDataManager.Instance.GetDramaMasterData(DeviceUtil.GetPakcageName());
-                        GameManager.Instance.RequestGameStart(drama.DramaId, drama.EpisodeList.First().EpisodeId, 1);
+                        GameManager.Instance.RequestGameStart(drama.DramaId, drama.EpisodeList.First().EpisodeId, GameManager.DEFAULT_SAVE_SLOT);
                     });
                 };
                 loadGameStart();
@@ -362,10 +362,10 @@ namespace QuavoTo
                 DramaMasterData drama = MasterDataManager.Instance.GetDramaMasterData(DeviceUtil.GetPakcageName());
                 EpisodeMasterData ep = MasterDataManager.Instance.GetEpisodeMasterData(episodeId);
                 Debug.LogFormat("emd.EpisodeId:{0}", ep);
-                if (GameManager.Instance.ExistsSaveData(drama.DramaId, ep.EpisodeId, 1))
+                if (GameManager.Instance.ExistsSaveData(drama.DramaId, ep.EpisodeId, GameManager.DEFAULT_SAVE_SLOT))
                 {
 
-                    UserSaveData save = GameManager.Instance.LoadSaveData(drama.DramaId, ep.EpisodeId, 1);
+                    UserSaveData save = GameManager.Instance.LoadSaveData(drama.DramaId, ep.EpisodeId, GameManager.DEFAULT_SAVE_SLOT);
                     if (save != null)
                     {
                         GNUIBase loading = GlobalSceneManager.ShowLoading();

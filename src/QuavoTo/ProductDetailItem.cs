@@ -116,7 +116,7 @@ namespace QuavoTo {
         /// </summary>
         public void OnStartPrologue(){
             DramaMasterData dmd = (DramaMasterData)Data[DataKeys.DramaMasterData];
-            SingletonMonoBehaviour<GameManager>.Instance.RequestGameStart(dmd.DramaId, dmd.PrologueEpisodeId, 1);
+            SingletonMonoBehaviour<GameManager>.Instance.RequestGameStart(dmd.DramaId, dmd.PrologueEpisodeId, GameManager.DEFAULT_SAVE_SLOT);
         }
 
    }
