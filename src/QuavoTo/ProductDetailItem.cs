@@ -58,15 +58,15 @@ namespace QuavoTo {
         public void SetDramaMasterData(DramaMasterData dmd){
             SetTitle(dmd.title);
             SetDescription(dmd.description);
-            string url = dmd.GetUrl(3);
+            string url = dmd.GetUrl(DramaMasterData.Size.B640x360);
             if(DownloadManager.IsCached(url))
             {
                 ThumbnailImage.LoadImage(url);
             }else
             {
-                url = dmd.GetUrl(2);
+                url = dmd.GetUrl(DramaMasterData.Size.B480x270);
                 ThumbnailImage.LoadImage(url, delegate {
-                    url = dmd.GetUrl(3);
+                    url = dmd.GetUrl(DramaMasterData.Size.B640x360);
                     ThumbnailImage.LoadImage(url);
                 });
             }
@@ -116,7 +116,7 @@ namespace QuavoTo {
         /// </summary>
         public void OnStartPrologue(){
             DramaMasterData dmd = (DramaMasterData)Data[DataKeys.DramaMasterData];
-            SingletonMonoBehaviour<GameManager>.Instance.RequestGameStart(dmd.DramaId, dmd.PrologueEpisodeId, 1);
+            SingletonMonoBehaviour<GameManager>.Instance.RequestGameStart(dmd.DramaId, dmd.PrologueEpisodeId, GameManager.DEFAULT_SAVE_SLOT);
         }
 
    }
