@@ -30,7 +30,7 @@ namespace QuavoTo
 				if (null != emd)
 				{
 					int chapterId = 1;
-					UserSaveData saveData = GameManager.Instance.LoadSaveData(dmd.DramaId, emd.EpisodeId, 1);
+					UserSaveData saveData = GameManager.Instance.LoadSaveData(dmd.DramaId, emd.EpisodeId, GameManager.DEFAULT_SAVE_SLOT);
 					if (saveData != null)
 					{
 						chapterId = saveData.ChapterId;
@@ -120,7 +120,7 @@ namespace QuavoTo
 				if (dmd != null && emd != null)
 				{
 					int chapterId = 1;
-					UserSaveData saveData = GameManager.Instance.LoadSaveData(dmd.DramaId, emd.EpisodeId, 1);
+					UserSaveData saveData = GameManager.Instance.LoadSaveData(dmd.DramaId, emd.EpisodeId, GameManager.DEFAULT_SAVE_SLOT);
 					if (saveData != null)
 					{
 						chapterId = saveData.ChapterId;
@@ -132,14 +132,14 @@ namespace QuavoTo
 							string.Empty, () =>
 							{
 								GNUIBase loading = GlobalSceneManager.ShowLoading(true);
-								ApiManager.Instance.RequestUserStoryRestart(dmd.DramaId, emd.EpisodeId, chapterId, 1, () =>
+								ApiManager.Instance.RequestUserStoryRestart(dmd.DramaId, emd.EpisodeId, chapterId, GameManager.DEFAULT_SAVE_SLOT, () =>
 								{
 									if (loading != null)
 									{
 										loading.Hide();
 									}
 									this.Hide();
-									saveData = GameManager.Instance.LoadSaveData(emd.DramaId, emd.EpisodeId, 1);
+									saveData = GameManager.Instance.LoadSaveData(emd.DramaId, emd.EpisodeId, GameManager.DEFAULT_SAVE_SLOT);
 									if (saveData != null)
 									{
 										GameManager.Instance.StartGame(dmd, saveData);
@@ -216,7 +216,7 @@ namespace QuavoTo
 				if (UserDataManager.Instance.UserStatus.Ruby >= UserDataManager.Instance.UserStoryStatus.ruby && UserDataManager.Instance.UserStatus.TicketNum > 0) {
 					if (dmd != null && emd != null) {
 						int chapterId = 1;
-						UserSaveData saveData = GameManager.Instance.LoadSaveData (dmd.DramaId, emd.EpisodeId, 1);
+						UserSaveData saveData = GameManager.Instance.LoadSaveData (dmd.DramaId, emd.EpisodeId, GameManager.DEFAULT_SAVE_SLOT);
 						if (saveData != null) {
 							chapterId = saveData.ChapterId;
 						}
@@ -225,14 +225,14 @@ namespace QuavoTo
 
 						GNUIBase loading = GlobalSceneManager.ShowLoading (true);
 
-						ApiManager.Instance.RequestUserStoryOpen (emd.DramaId, emd.EpisodeId, chapterId, 1, () => {
+						ApiManager.Instance.RequestUserStoryOpen (emd.DramaId, emd.EpisodeId, chapterId, GameManager.DEFAULT_SAVE_SLOT, () => {
 							if (loading != null) {
 								loading.Hide ();
 							}
 
 							this.Hide ();
 
-							saveData = GameManager.Instance.LoadSaveData (emd.DramaId, emd.EpisodeId, 1);
+							saveData = GameManager.Instance.LoadSaveData (emd.DramaId, emd.EpisodeId, GameManager.DEFAULT_SAVE_SLOT);
 							if (saveData != null) {
 								GameManager.Instance.StartGame (dmd, saveData);
 							}

@@ -132,7 +132,7 @@ namespace QuavoTo
 
 					if (dmd != null && emd != null) {
 						int chapterId = 1;
-						UserSaveData saveData = GameManager.Instance.LoadSaveData (dmd.DramaId, emd.EpisodeId, 1);
+						UserSaveData saveData = GameManager.Instance.LoadSaveData (dmd.DramaId, emd.EpisodeId, GameManager.DEFAULT_SAVE_SLOT);
 						if (saveData != null) {
 							chapterId = saveData.ChapterId;
 						}
@@ -141,13 +141,13 @@ namespace QuavoTo
 
 						GNUIBase loading = GlobalSceneManager.ShowLoading (true);
 
-						ApiManager.Instance.RequestUserStoryOpen (emd.DramaId, emd.EpisodeId, chapterId, 1, () => {
+						ApiManager.Instance.RequestUserStoryOpen (emd.DramaId, emd.EpisodeId, chapterId, GameManager.DEFAULT_SAVE_SLOT, () => {
 							if (loading != null) {
 								loading.Hide ();
 							}
 							this.Hide ();
 
-							saveData = GameManager.Instance.LoadSaveData (emd.DramaId, emd.EpisodeId, 1);
+							saveData = GameManager.Instance.LoadSaveData (emd.DramaId, emd.EpisodeId, GameManager.DEFAULT_SAVE_SLOT);
 							if (saveData != null) {
 								GameManager.Instance.StartGame (dmd, saveData);
 							}

@@ -108,7 +108,7 @@ namespace QuavoTo
                 {
                         int latestChapterId = 1;
                         // The chapter stays at 1 when slot 1 has no save.
-                        var save = GameManager.Instance.LoadSaveData(dmd.DramaId, emd.EpisodeId, 1);
+                        var save = GameManager.Instance.LoadSaveData(dmd.DramaId, emd.EpisodeId, GameManager.DEFAULT_SAVE_SLOT);
 
                         if(save != null)
                         {
@@ -198,7 +198,7 @@ namespace QuavoTo
                 if (dmd != null && emd != null)
                 {
                     var nextChapterId = 1;
-                    var save = GameManager.Instance.LoadSaveData(dmd.DramaId, emd.EpisodeId, 1);
+                    var save = GameManager.Instance.LoadSaveData(dmd.DramaId, emd.EpisodeId, GameManager.DEFAULT_SAVE_SLOT);
 
                     if (save != null)
                     {
@@ -250,7 +250,7 @@ namespace QuavoTo
             if (dmd != null && emd != null)
             {
                 var chapterId = 1;
-                var save = GameManager.Instance.LoadSaveData(dmd.DramaId, emd.EpisodeId, 1);
+                var save = GameManager.Instance.LoadSaveData(dmd.DramaId, emd.EpisodeId, GameManager.DEFAULT_SAVE_SLOT);
                 if (save != null)
                 {
                     chapterId = save.ChapterId;

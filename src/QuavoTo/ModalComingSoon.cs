@@ -42,7 +42,7 @@ namespace QuavoTo
                 {
                     int latestChapterId = 1;
                     // Reads the save in slot 1. The chapter stays at 1 when there is none.
-                    var save = GameManager.Instance.LoadSaveData(dmd.DramaId, emd.EpisodeId, 1);
+                    var save = GameManager.Instance.LoadSaveData(dmd.DramaId, emd.EpisodeId, GameManager.DEFAULT_SAVE_SLOT);
 
                     if (save != null)
                     {
@@ -122,7 +122,7 @@ namespace QuavoTo
                 if (dmd != null && emd != null)
                 {
                     var chapterId = 1;
-                    var save = GameManager.Instance.LoadSaveData(dmd.DramaId, emd.EpisodeId, 1);
+                    var save = GameManager.Instance.LoadSaveData(dmd.DramaId, emd.EpisodeId, GameManager.DEFAULT_SAVE_SLOT);
                     if (save != null)
                     {
                         chapterId = save.ChapterId;

@@ -59,10 +59,10 @@ namespace QuavoTo
 					var dramaMasterData = (DramaMasterData)Data["DramaMasterData"];
 
 					var episodeMasterData = (EpisodeMasterData)Data["EpisodeMasterData"];
-					if (GameManager.Instance.ExistsSaveData(dramaMasterData.DramaId, episodeMasterData.EpisodeId, 1))
+					if (GameManager.Instance.ExistsSaveData(dramaMasterData.DramaId, episodeMasterData.EpisodeId, GameManager.DEFAULT_SAVE_SLOT))
 					{
 						//存在していれば呼ぶ
-						var userSaveData = GameManager.Instance.LoadSaveData(dramaMasterData.DramaId, episodeMasterData.EpisodeId, 1);
+						var userSaveData = GameManager.Instance.LoadSaveData(dramaMasterData.DramaId, episodeMasterData.EpisodeId, GameManager.DEFAULT_SAVE_SLOT);
 						if (userSaveData != null)
 						{
 							GNUIBase loading = GlobalSceneManager.ShowLoading(true);
@@ -148,7 +148,7 @@ namespace QuavoTo
 		{
 			var dramaMasterData = (DramaMasterData)Data["DramaMasterData"];
 			var episodeMasterData = (EpisodeMasterData)Data["EpisodeMasterData"];
-			if (GameManager.Instance.ExistsSaveData(dramaMasterData.DramaId, episodeMasterData.EpisodeId, 1))
+			if (GameManager.Instance.ExistsSaveData(dramaMasterData.DramaId, episodeMasterData.EpisodeId, GameManager.DEFAULT_SAVE_SLOT))
 			{
 				this.AddSettingItem(MasterDataManager.Instance.I18N("EPISODE_RESET"), "Items/SettingItems/ResetItem",
 					() =>

@@ -107,9 +107,9 @@ namespace QuavoTo
                     Debug.LogFormat("emd.EpisodeId:{0}", emd);
 
                     // ローカル: userSaveData 読み込み
-                    if (SingletonMonoBehaviour<GameManager>.Instance.ExistsSaveData(dmd.DramaId, emd.EpisodeId, 1)) // 言語は1固定
+                    if (SingletonMonoBehaviour<GameManager>.Instance.ExistsSaveData(dmd.DramaId, emd.EpisodeId, GameManager.DEFAULT_SAVE_SLOT)) // 言語は1固定
                     {
-                        UserSaveData userSaveData = SingletonMonoBehaviour<GameManager>.Instance.LoadSaveData(dmd.DramaId, emd.EpisodeId, 1);
+                        UserSaveData userSaveData = SingletonMonoBehaviour<GameManager>.Instance.LoadSaveData(dmd.DramaId, emd.EpisodeId, GameManager.DEFAULT_SAVE_SLOT);
                         if(userSaveData != null) { 
                             // リセット用に退避した情報をサーバーに送信
                             GNUIBase gNUILoading = GlobalSceneManager.ShowLoading();
@@ -120,7 +120,7 @@ namespace QuavoTo
                                 {
                                     gNUILoading.Hide();
                                 }
-                                SingletonMonoBehaviour<GameManager>.Instance.RequestGameStart(dmd.DramaId, emd.EpisodeId, 1); // 言語は1固定
+                                SingletonMonoBehaviour<GameManager>.Instance.RequestGameStart(dmd.DramaId, emd.EpisodeId, GameManager.DEFAULT_SAVE_SLOT); // 言語は1固定
                             }, () =>
                             {
                                 // リクエストがエラーだった時のコールバック

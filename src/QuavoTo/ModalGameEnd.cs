@@ -112,10 +112,10 @@ namespace QuavoTo
 					var episodeMasterData = MasterDataManager.Instance.GetEpisodeMasterData(episodeId);
 
 					Debug.LogFormat("emd.EpisodeId:{0}", episodeMasterData);
-					if (GameManager.Instance.ExistsSaveData(dramaMasterData.DramaId, episodeMasterData.EpisodeId, 1))
+					if (GameManager.Instance.ExistsSaveData(dramaMasterData.DramaId, episodeMasterData.EpisodeId, GameManager.DEFAULT_SAVE_SLOT))
 					{
 						//存在していれば呼ぶ
-						var userSaveData = GameManager.Instance.LoadSaveData(dramaMasterData.DramaId, episodeMasterData.EpisodeId, 1);
+						var userSaveData = GameManager.Instance.LoadSaveData(dramaMasterData.DramaId, episodeMasterData.EpisodeId, GameManager.DEFAULT_SAVE_SLOT);
 						if (userSaveData != null)
 						{
 							GNUIBase loading = GlobalSceneManager.ShowLoading(true);
@@ -127,7 +127,7 @@ namespace QuavoTo
 								}
 
 								dramaMasterData = MasterDataManager.Instance.GetDramaMasterData(dramaMasterData.DramaId);
-								GameManager.Instance.RequestGameStart(dramaMasterData.DramaId, dramaMasterData.EpisodeList.First().EpisodeId, 1);
+								GameManager.Instance.RequestGameStart(dramaMasterData.DramaId, dramaMasterData.EpisodeList.First().EpisodeId, GameManager.DEFAULT_SAVE_SLOT);
 							}, () =>
 							{
 								if (loading != null)
