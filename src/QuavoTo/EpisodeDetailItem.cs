@@ -84,7 +84,7 @@ namespace QuavoTo
 					// ゲーム中に、ゲームを終了してストーリーメニューに戻り、もう一回ゲームに入りなおすときはstop
 					GameManager.Instance.SetOutGameFlg();
 					// もし章IDが違うなら再読込をかける
-					if(GameManager.Instance.LoadedSaveData.ChapterId != savedata.ChapterId){
+					if(savedata != null && GameManager.Instance.LoadedSaveData.ChapterId != savedata.ChapterId){
 						StartEpisode();	
 					}
 				}

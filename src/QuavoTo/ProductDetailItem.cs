@@ -89,7 +89,7 @@ namespace QuavoTo {
                 if(SingletonMonoBehaviour<GameManager>.Instance.IsInGame && SingletonMonoBehaviour<GameManager>.Instance.LoadedSaveData.EpisodeId == episodeId){
                     //同じエピソードを起動していたら、プレイ中の番組をバックグラウンドに。
                     SingletonMonoBehaviour<GameManager>.Instance.SetOutGameFlg();
-                    if(SingletonMonoBehaviour<GameManager>.Instance.LoadedSaveData.ChapterId != data.ChapterId){
+                    if(data != null && SingletonMonoBehaviour<GameManager>.Instance.LoadedSaveData.ChapterId != data.ChapterId){
                         OnStartPrologue();
                     }
                 }
