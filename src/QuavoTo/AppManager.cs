@@ -32,7 +32,7 @@ namespace QuavoTo
 			int episodeId = local.LastPlayedEpisodeId;
 			if (dramaId == 0 || episodeId == 0)
 			{
-				var drama = MasterDataManager.Instance.GetDramaMasterData(DeviceUtil.GetPakcageName());
+				var drama = MasterDataManager.Instance.GetDramaMasterData(DeviceUtil.GetPackageName());
 				if (drama == null || drama.EpisodeList.Count == 0)
 				{
 					return;

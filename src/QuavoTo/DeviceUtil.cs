@@ -29,12 +29,12 @@ namespace QuavoTo
 		
 		public static void OpenRecommendUrl()
 		{
-			Application.OpenURL(MasterDataManager.Instance.I18N("APP_LIST_FEMALE_URL") + "&appname=" + DeviceUtil.GetPakcageName() + "&userid=" + UserDataManager.Instance.UserStatus.identifier + "&lang=" + UserDataManager.Instance.UserStatus.LanguageId);
+			Application.OpenURL(MasterDataManager.Instance.I18N("APP_LIST_FEMALE_URL") + "&appname=" + DeviceUtil.GetPackageName() + "&userid=" + UserDataManager.Instance.UserStatus.identifier + "&lang=" + UserDataManager.Instance.UserStatus.LanguageId);
 		}
 
 		public static void OpenStoreUrl()
 		{
-			Application.OpenURL("https://play.google.com/store/apps/details?id=" + DeviceUtil.GetPakcageName());
+			Application.OpenURL("https://play.google.com/store/apps/details?id=" + DeviceUtil.GetPackageName());
 		}
 
 		/// <remarks>
@@ -121,7 +121,7 @@ namespace QuavoTo
 			return "1";
 		}
 
-		public static string GetPakcageName()
+		public static string GetPackageName()
 		{
 			return StandaloneConfigAsset.ApplicationIdentifier;
 		}

@@ -73,7 +73,7 @@ namespace QuavoTo
 		public void Refresh(){
 			if(UserDataManager.Instance.IsRefillingTicket()){
 				// チケット回復中
-				OpenOrSetCounter((int)UserDataManager.Instance.GetTimeTillRefillTicekt());
+				OpenOrSetCounter((int)UserDataManager.Instance.GetTimeTillRefillTicket());
 			}else{
 				// チケット回復してない
 				CloseCounter();

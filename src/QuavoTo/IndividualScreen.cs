@@ -343,7 +343,7 @@ namespace QuavoTo
                 {
                     ScreenFade(MAIN_MENU_SCREEN, false, () =>
                     {
-                        DramaMasterData drama = MasterDataManager.Instance.GetDramaMasterData(DeviceUtil.GetPakcageName());
+                        DramaMasterData drama = MasterDataManager.Instance.GetDramaMasterData(DeviceUtil.GetPackageName());
                         GameManager.Instance.RequestGameStart(drama.DramaId, drama.EpisodeList.First().EpisodeId, GameManager.DEFAULT_SAVE_SLOT);
                     });
                 };
@@ -359,7 +359,7 @@ namespace QuavoTo
         {
             UIManager.Instance.ShowMessageModal(MasterDataManager.Instance.I18N("EPISODE_DATA_RESET"), string.Empty, () =>
             {
-                DramaMasterData drama = MasterDataManager.Instance.GetDramaMasterData(DeviceUtil.GetPakcageName());
+                DramaMasterData drama = MasterDataManager.Instance.GetDramaMasterData(DeviceUtil.GetPackageName());
                 EpisodeMasterData ep = MasterDataManager.Instance.GetEpisodeMasterData(episodeId);
                 Debug.LogFormat("emd.EpisodeId:{0}", ep);
                 if (GameManager.Instance.ExistsSaveData(drama.DramaId, ep.EpisodeId, GameManager.DEFAULT_SAVE_SLOT))
@@ -398,7 +398,7 @@ namespace QuavoTo
 
         private void NewGame()
         {
-            DramaMasterData drama = MasterDataManager.Instance.GetDramaMasterData(DeviceUtil.GetPakcageName());
+            DramaMasterData drama = MasterDataManager.Instance.GetDramaMasterData(DeviceUtil.GetPackageName());
             ResetEpisode(drama.EpisodeList.First().EpisodeId);
         }
         private void ContinueGame()

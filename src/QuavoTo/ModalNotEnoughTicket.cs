@@ -58,7 +58,7 @@ public class ModalNotEnoughTicket : GNUIModal
 		if(SingletonMonoBehaviour<UserDataManager>.Instance.IsRefillingTicket()){
 			bool isOpen = m_CoolDownObj.activeSelf;
 			m_CoolDownObj.SetActive(true);
-			int time = (int)SingletonMonoBehaviour<UserDataManager>.Instance.GetTimeTillRefillTicekt();
+			int time = (int)SingletonMonoBehaviour<UserDataManager>.Instance.GetTimeTillRefillTicket();
 
 			if (time >= 0) {
 				if (!isOpen) {

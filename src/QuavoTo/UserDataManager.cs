@@ -403,9 +403,9 @@ namespace QuavoTo {
 			SingletonMonoBehaviour<NotificationManager>.Instance.ClearNotification(10001);
 			var title = MasterDataManager.Instance.I18N("TICKET_REFILL_TITLE");
 			var message = MasterDataManager.Instance.I18N("TICKET_REFILL_MESSAGE");
-			SingletonMonoBehaviour<NotificationManager>.Instance.Notify(message, title, GetTimeTillRefillTicekt(), 10001);
+			SingletonMonoBehaviour<NotificationManager>.Instance.Notify(message, title, GetTimeTillRefillTicket(), 10001);
 
-			while(GetTimeTillRefillTicekt() > 0) {
+			while(GetTimeTillRefillTicket() > 0) {
 				yield return new WaitForSecondsRealtime(0.5f);
 			}
 
@@ -416,7 +416,7 @@ namespace QuavoTo {
 			return UserStatus.NextTicketTimeStamp > 0;
 		}
 
-		public long GetTimeTillRefillTicekt() {
+		public long GetTimeTillRefillTicket() {
 			double epoch = TimeUtil.SecondsSinceEpoch;
 			return UserStatus.NextTicketTimeStamp - (long)epoch;
 		}
