@@ -80,10 +80,10 @@ namespace QuavoTo
 			ui.Open();
 			ui.Init();
 			
-			InitBaseCourutine(ui);
+			InitBaseCoroutine(ui);
 		}
 
-		public static void InitBaseCourutine(GNUIBase ui)
+		public static void InitBaseCoroutine(GNUIBase ui)
 		{
 			SingletonMonoBehaviour<GNUIManager>.Instance.StartCoroutine(InitGNUIBase(ui));
 		}

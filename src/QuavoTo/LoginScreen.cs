@@ -50,7 +50,7 @@ namespace QuavoTo {
 
       Init();
       GlobalSceneManager.RegisterModalInterface(this);
-      GNUIManager.InitBaseCourutine(this);
+      GNUIManager.InitBaseCoroutine(this);
       DeviceUtil.ApplySafeArea(m_modalObj);
       DeviceUtil.ApplySafeArea(m_WindowWrapObj);
       iTween.ValueTo(this.gameObject, 0f, 1f, (float V) => {
