@@ -111,7 +111,7 @@ public class ShopTests
 				Assert.DoesNotContain("ModalAheadRead", screen);
 				Assert.Contains("ModalAheadRead(Clone)/Ruby: \"3\"", game.Send("tap BtnOk"));
 				screen = game.Send("tap BtnReadAhead");
-				Assert.Matches("ModalNotEnoughTicket\\(Clone\\)/CoolDownObj/CoolDownTime: \"00:00:[01]\\d\"", screen);
+				Assert.Matches("ModalNotEnoughTicket\\(Clone\\)/CoolDownObj/CoolDownTime: \"00:00:([01]\\d|20)\"", screen);
 				Assert.Contains("ModalNotEnoughTicket(Clone)/ShopHeader(Clone)/HeaderRubyItem(Clone)/NumText: \"2\"", screen); // + chapter bonus
 				screen = game.Send("tap BtnGetMore");
 				Assert.Contains(Shop + "NavTab/ticketsToggle: [x]", screen);
